@@ -132,7 +132,7 @@ namespace Rallato.Shared.Nondb
         {
             bool bRetVal = false;
 
-            if (File.Exists(RegFuncs.GetDentrixExePath() + "dtxlink.ini"))
+            if (File.Exists(RegFuncs.GetPelneroExePath() + "dtxlink.ini"))
             {
                 bRetVal = LaunchDentrixApp("RallatoLink.exe", "");
             }

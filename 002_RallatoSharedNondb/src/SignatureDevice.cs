@@ -195,7 +195,7 @@ namespace Rallato.Shared.Nondb
         {
             // Loads the assembly and looks for an implementation by interface name. On failure it
             // logs and returns null.
-            IESignatureDevice esigDevice = (IESignatureDevice)InstanceCreator.CreateObjectInstance(typeof(IESignatureDevice).ToString(), assemblyFileName);
+            IESignatureDevice esigDevice = (IESignatureDevice)InstanceCreator.CreateObjectInstance(typeof(IESignatureDevice).ToString(), assemblyFileName, new Object[] { });
 
             if (esigDevice == null)
             {
