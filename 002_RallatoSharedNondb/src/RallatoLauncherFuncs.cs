@@ -46,7 +46,7 @@ namespace Rallato.Shared.Nondb
         /// </summary>
         private static Process CreateProcess(string a_Application, string a_ParamString)
         {
-            string sExePath = RegFuncs.GetAppSettingsString("General", "Exepath", "C:\\Dentrix\\");
+            string sExePath = RegFuncs.GetAppSettingsString("General", "ExePath", "C:\\Dentrix\\");
             if (sExePath == null)
             {
                 sExePath = "C:\\Dentrix\\";

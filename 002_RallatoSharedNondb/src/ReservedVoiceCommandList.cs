@@ -79,7 +79,7 @@ namespace Rallato.Shared.Nondb
 
             //Get the application location and build the full path to ReservedCommands.xml
             string strFileName = "ReservedCommands.xml";
-            string strAppPath = RegFuncs.GetAppSettingsString("General", "EXEPATH", ".\\");
+            string strAppPath = RegFuncs.GetAppSettingsString("General", "ExePath", ".\\");
             string[] strCheckAllPaths = new string[]
                                   {
                                     strAppPath + "VoicePro\\Vocab\\" + strFileName,  // What it would be in the tier1 Pelnero installation

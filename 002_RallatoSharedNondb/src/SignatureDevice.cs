@@ -160,7 +160,7 @@ namespace Rallato.Shared.Nondb
                     if (Info != null)
                     {
                         // add new device entry
-                        devices.Add(new DeviceInfo((String)Info.GetValue("Desc"), deviceNameIds[cnt], (String)Info.GetValue("DLL")));
+                        devices.Add(new DeviceInfo((String)Info.GetValue("DESC"), deviceNameIds[cnt], (String)Info.GetValue("DLL")));
                     }
                     // close the registered device info key
                     Info.Close();

@@ -95,7 +95,7 @@ namespace Rallato.Shared.Nondb
 
            
             //Get the location of the Voice API dll which is in the local directory
-            string strPath = RegFuncs.GetAppSettingsString("General", "EXEPATH", ".\\");
+            string strPath = RegFuncs.GetAppSettingsString("General", "ExePath", ".\\");
             string strFilename = strPath + "VoicePro\\VoicePro.API.dll";
 			_vp = VoiceDynLoad.CreateVoiceProviderInstance(strFilename);
 			if (_vp == null)

@@ -210,12 +210,14 @@ int RALLATO_InTutorMode(void)
     return read_int(file, "GENERAL", "TutorMode", 0);
 }
 
-/* The product's folders, each under the root and ending in a separator. */
+/* The product's folders, each under the root and ending in a separator. They exist as in an
+   installation, except the patient picture folder, which the library creates on first use. */
 static int folder(const char *name, char *buf, int size)
 {
     char path[1024];
     snprintf(path, sizeof path, "%s/%s/", root(), name);
     mkdir(root(), 0777);
+    if (strcmp(name, "Pictures") != 0) mkdir(path, 0777);
     return copy_out(buf, size, path);
 }
 
