@@ -33,6 +33,6 @@ try:
     a = ET.parse(sys.argv[1]).getroot().findall("assembly")
 except Exception:
     a = []
-print("%d passed, %d failed" % (sum(int(x.get("passed")) for x in a), sum(int(x.get("failed")) + int(x.get("errors", 0)) for x in a)))
+print("%d passed, %d failed" % (sum(int(x.get("passed", 0)) for x in a), sum(int(x.get("failed", 0)) + int(x.get("errors", 0)) for x in a)))
 PY
 exit $CODE
