@@ -252,7 +252,9 @@ namespace Rallato.Shared.Nondb
             {
                 if (ShouldThisLineLog(value))
                 {
-                    base.WriteLine(FormatLine(value));
+                    // base.WriteLine would call the Write override below and filter and format
+                    // the line a second time.
+                    base.Write(FormatLine(value) + NewLine);
                 }  
             }
 

@@ -29,6 +29,15 @@ namespace Example
             Console.WriteLine("Age between dates:  {0} years, {1} months, {2} days", years, months, days);
             Console.WriteLine("SQL date:           " + DateUtilities.GetSQLDateString(new DateTime(2026, 12, 14)));
 
+            using (new GenericErrorLog("Example"))
+            {
+                Console.WriteLine("[E] This error line goes to the log file");
+                Console.WriteLine("[T] This trace line is dropped unless LogTrace is set");
+            }
+            string log = RegFuncs.GetExportsPath() + System.Net.Dns.GetHostName() + ".Example.log";
+            Console.WriteLine("Error log " + log + ":");
+            Console.WriteLine(File.ReadAllText(log));
+
             bool changed = false;
             Console.WriteLine("Fixed line ends:    " + TextboxCorrection.FixCrLf("a\r\nb", ref changed).Replace("\n", "\\n") + " (changed: " + changed + ")");
         }
