@@ -90,9 +90,9 @@ namespace Rallato.Tests
         [Fact]
         public void PatientEducationAndExePathSettings()
         {
-            Assert.Equal(string.Empty, RegFuncs.GetPatEdSettingsString("PATED", "PATH", "def"));
-            Registry.CurrentUser.CreateSubKey(@"Software\Pelnero Dental Systems, Inc.\DENTRIX Patient Education\PATED").SetValue("PATH", "/pated/");
-            Assert.Equal("/pated/", RegFuncs.GetPatEdSettingsString("PATED", "PATH", "def"));
+            Assert.Equal(string.Empty, RegFuncs.GetPatEdSettingsString("L1PatEd", "PATH", "def"));
+            Registry.CurrentUser.CreateSubKey(@"Software\Pelnero Dental Systems, Inc.\DENTRIX Patient Education\L1PatEd").SetValue("PATH", "/pated/");
+            Assert.Equal("/pated/", RegFuncs.GetPatEdSettingsString("L1PatEd", "PATH", "def"));
 
             RegFuncs.WriteAppSettings("General", "ExePath", @"C:\Rallato", true);
             Assert.Equal(@"C:\Rallato\", new RegFuncsInstance().GetPelneroExePath());
