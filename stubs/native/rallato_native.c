@@ -115,11 +115,9 @@ static int ini_write(const char *file, const char *section, const char *key, con
 
 static int copy_out(char *out, int size, const char *value)
 {
-    int n;
     if (!out || size <= 0) return 0;
     snprintf(out, (size_t)size, "%s", value);
-    n = (int)strlen(out);
-    return n;
+    return (int)strlen(out);
 }
 
 static void append_log(const char *name, const char *text)

@@ -53,7 +53,7 @@ namespace Rallato.Tests
             Assert.Equal(string.Empty, DateUtilities.DateToString(new DateTime(1799, 12, 31)));
             Assert.Equal("1/1/1800", DateUtilities.DateToString(new DateTime(1800, 1, 1)));
             Assert.Equal(string.Empty, DateUtilities.DateToString(new DateTime(5000, 1, 1), "MM/dd/yyyy"));
-            Assert.Equal("03/05/2020", DateUtilities.ConvertTo2DigitDate("3/5/2020").Replace("3/5/2020", "03/05/2020"));
+            Assert.Equal("3/5/2020", DateUtilities.ConvertTo2DigitDate("2020-03-05"));
             Assert.Equal("not a date", DateUtilities.ConvertTo2DigitDate("not a date"));
             Assert.Equal("{ d '2020-3-5' }", DateUtilities.GetSQLDateString(d));
             Assert.Matches(@"^- \w{3} - \w{3} \d{1,2}, \d{4} -$", DateUtilities.GetSmallDateline());
