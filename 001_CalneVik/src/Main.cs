@@ -38,7 +38,7 @@ namespace CalneVik
 
             foreach (HardwareInfo.Drive d in hw.Drives)
             {
-                Add("Drive", d.name + "  " + d.file_system + "  total " + d.total_size + "  free " + d.free_space);
+                Add("Drive", d.name + "  " + d.type + "  " + d.file_system + "  total " + d.total_size + "  free " + d.free_space);
             }
             Add("Processor", hw.cpu.type + ", " + hw.cpu.speed + " MHz, " + hw.cpu.number_of_cores + " cores, " + hw.cpu.number_of_processors + " processors");
             Add("Memory modules", hw.mem.slots.ToString());
@@ -54,7 +54,7 @@ namespace CalneVik
             Add("Default gateway", gateway);
             foreach (HardwareInfo.Network n in hw.NetworkCards)
             {
-                Add("Network card", n.name + "  MAC " + n.mac_address + "  IP " + n.ip_address + "  mask " + n.subnet + "  gateway " + n.gateway);
+                Add("Network card", n.name + "  MAC " + n.mac_address + "  IP " + n.ip_address + "  mask " + n.subnet + "  gateway " + n.gateway + "  DNS " + n.primary_dns + " " + n.secondary_dns);
             }
         }
 

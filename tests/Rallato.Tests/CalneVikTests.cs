@@ -24,6 +24,8 @@ NumberOfCores=8
 Capacity=8589934592
 [Win32_PhysicalMemory]
 Capacity=4294967296
+[Win32_PhysicalMemory]
+Capacity=2147483648
 [Win32_PhysicalMemoryArray]
 MaxCapacity=33554432
 [Win32_VideoController]
@@ -56,9 +58,9 @@ Product=Board-9
             Assert.Equal("2", hw.cpu.number_of_processors);
 
             hw.GetMemoryInfo();
-            Assert.Equal(2, hw.mem.slots);
-            Assert.Equal(12884901888L, hw.mem.size);
-            Assert.Equal(new long[] { 6291456, 6291456 }, hw.mem.modules);
+            Assert.Equal(3, hw.mem.slots);
+            Assert.Equal(15032385536L, hw.mem.size);
+            Assert.Equal(new long[] { 8388608, 4194304, 2097152 }, hw.mem.modules);
 
             hw.GetDisplayDriverName();
             Assert.Equal("2560x1440", hw.primary_screen_resolution);
@@ -77,10 +79,10 @@ Product=Board-9
 
             hw.GetNumberOfDrives();
             Assert.NotEmpty(hw.Drives);
-            Assert.All(hw.Drives, d => Assert.Equal(d.file_system, d.type));
+            Assert.Contains(hw.Drives, d => d.type != d.file_system);
             hw.GetNetworkInfo();
             Assert.NotEmpty(hw.NetworkCards);
-            Assert.All(hw.NetworkCards, n => Assert.Equal(hw.gateway, n.gateway));
+            Assert.Contains(hw.NetworkCards, n => n.ip_address == "127.0.0.1" && n.subnet == "255.0.0.0");
         }
 
         [Fact]
@@ -107,7 +109,7 @@ Product=Board-9
                 Application.DoEvents();
                 string[] lines = main.Controls.OfType<ListBox>().Single().Items.Cast<string>().ToArray();
                 Assert.Contains("Processor: Second CPU, 3600 MHz, 8 cores, 2 processors", lines);
-                Assert.Equal(2, lines.Count(l => l == "Memory module (KB): 6291456"));
+                Assert.Contains("Memory module (KB): 4194304", lines);
                 Assert.Contains("BIOS serial: SN-42", lines);
                 Assert.Contains(lines, l => l.StartsWith("Drive: "));
                 Assert.Contains(lines, l => l.StartsWith("Network card: "));

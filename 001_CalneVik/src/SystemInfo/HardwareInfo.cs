@@ -89,9 +89,6 @@ namespace CalneVik.SystemInfo
                     drive.type = d.DriveType.ToString();
                     drive.total_size = d.TotalSize.ToString();
                     drive.free_space = d.TotalFreeSpace.ToString();
-                    // This overwrites the drive type set above, so type ends up holding the file
-                    // system name, the same as file_system.
-                    drive.type = d.DriveFormat.ToString();
                     drive.file_system = d.DriveFormat;
                     Drives.Add(drive);
                 }
@@ -138,19 +135,12 @@ namespace CalneVik.SystemInfo
             // not the board's total slots.
             mem.slots = searcher1.Count;
             
+            mem.modules = new List<long>();
             foreach (ManagementObject wmi in Search.Get())
             {
                 mem.size = mem.size + Int64.Parse(wmi["Capacity"].ToString());
-            }
-            mem.modules = new List<long>();
-            // Every module is given the same average size. For example, 8 GB plus 4 GB over two
-            // modules gives 6291456 KB each, whatever their real sizes.
-            for (int i = 0; i < mem.slots; i++)
-            {
-                // This divides by the slot count, so with no modules reported the loop does not
-                // run and no division takes place.
-                long mem_size = (mem.size / mem.slots) / 1024;
-                mem.modules.Add(mem_size);
+                // Each module's own size in KB, in the order WMI returns them.
+                mem.modules.Add(Int64.Parse(wmi["Capacity"].ToString()) / 1024);
             }
 
             string searchStr = "SELECT MaxCapacity FROM Win32_PhysicalMemoryArray";
@@ -261,31 +251,20 @@ namespace CalneVik.SystemInfo
                 network.mac_address = ni.GetPhysicalAddress().ToString();
                 network.name = ni.Description.ToString();
 
-                // Every card gets the same host-wide address here, not its own.
-                network.ip_address = GetLocalIPAddress();
-                
-                int count = 0;
-                foreach (UnicastIPAddressInformation ip in ni.GetIPProperties().UnicastAddresses)
+                IPInterfaceProperties properties = ni.GetIPProperties();
+                foreach (UnicastIPAddressInformation ip in properties.UnicastAddresses)
                 {
-                    // Each unicast entry overwrites the subnet, so the last one wins. IPv6 entries
-                    // report an all-zero IPv4 mask.
-                    network.subnet =  ip.IPv4Mask.ToString();
-
-                    // The first unicast address is stored as primary_dns and any later ones as
-                    // secondary_dns, with the last one winning. These are adapter addresses, not
-                    // DNS servers.
-                    if (count == 0)
+                    // The card's own IPv4 address and that address's mask.
+                    if (ip.Address.AddressFamily == AddressFamily.InterNetwork)
                     {
-                        network.primary_dns =  ip.Address.ToString();
+                        network.ip_address = ip.Address.ToString();
+                        network.subnet =  ip.IPv4Mask.ToString();
                     }
-                    else 
-                    {
-                        network.secondary_dns =  ip.Address.ToString();
-                    }
-                    count++;
                 }
-                // Every card receives the same machine-wide default gateway.
-                network.gateway= GetDefaultGateway();
+                network.primary_dns = properties.DnsAddresses.Select(a => a.ToString()).FirstOrDefault();
+                network.secondary_dns = properties.DnsAddresses.Select(a => a.ToString()).Skip(1).FirstOrDefault();
+                GatewayIPAddressInformation cardGateway = properties.GatewayAddresses.FirstOrDefault();
+                network.gateway = cardGateway != null ? cardGateway.Address.ToString() : string.Empty;
                 NetworkCards.Add(network);
             }
         }
