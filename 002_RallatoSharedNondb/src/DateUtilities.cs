@@ -90,7 +90,7 @@ namespace Rallato.Shared.Nondb
 			if (d1.Day < d2.Day)
 			{
 				months--;
-				days = DateTime.DaysInMonth(d2.Year, d2.Month) - d2.Day + d1.Day;
+				days = (d1.Date - d2.Date.AddMonths(months)).Days;
 			}
 			else
 			{            

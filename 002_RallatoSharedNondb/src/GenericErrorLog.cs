@@ -194,6 +194,8 @@ namespace Rallato.Shared.Nondb
             {
                 if (_stream != null)
                 {              
+                    // The footer goes through Console while it still points at this log's writer.
+                    _stream.WriteFooter();
                     //if contructor called Console.SetOut(_stream) then restore it to what it was before                  
                     Console.SetOut(_restore);
 
@@ -285,9 +287,8 @@ namespace Rallato.Shared.Nondb
 
                     if (sTrimmedNullsValue.Length > 2)
                     {
-                        // Only the '[' is checked here; any text starting with '[' and longer than
-                        // two characters loses its first three characters.
-                        if (sTrimmedNullsValue[0] == '[')
+                        // Only a '[' letter ']' tag is stripped; other text starting with '[' stays.
+                        if (sTrimmedNullsValue[0] == '[' && char.IsLetter(sTrimmedNullsValue[1]) && sTrimmedNullsValue[2] == ']')
                         {
                             sNormalizedValue = sTrimmedNullsValue.Substring(3);
                         }
@@ -313,7 +314,7 @@ namespace Rallato.Shared.Nondb
                 EGenericErrorLevel.HeaderFooter.LogEntry("----------------------------------------");
             }
 
-            private void WriteFooter()
+            internal void WriteFooter()
             {
                 TimeSpan ts = DateTime.Now.Subtract(_start);
                 EGenericErrorLevel.HeaderFooter.LogEntry("----------------------------------------");
@@ -321,15 +322,6 @@ namespace Rallato.Shared.Nondb
                 EGenericErrorLevel.HeaderFooter.LogEntry("-- Elapsed Time:  " + ts.ToString());
                 EGenericErrorLevel.HeaderFooter.LogEntry("----------------------------------------");
             }
-
-            protected override void Dispose(bool disposing)
-            {
-                // The footer is written through Console, so it reaches this file only while
-                // Console still points here; after Dispose has restored Console it goes to the
-                // restored writer.
-                WriteFooter();
-                base.Dispose(disposing);
-            }  
         }
     }
 }

@@ -47,7 +47,7 @@ namespace Rallato.Shared.Nondb
                 {
                     try
                     {
-                        Mutex.OpenExisting(GenerateMutexBaseName(DentrixModuleType) + iCurrent.ToString());
+                        Mutex.OpenExisting(GenerateMutexBaseName(DentrixModuleType) + iCurrent.ToString()).Dispose();
                         return true;
                     }
                     catch (WaitHandleCannotBeOpenedException)
@@ -75,7 +75,7 @@ namespace Rallato.Shared.Nondb
                 {
                     try
                     {
-                        Mutex.OpenExisting(GenerateMutexBaseName(DentrixModuleType) + iCurrent.ToString());
+                        Mutex.OpenExisting(GenerateMutexBaseName(DentrixModuleType) + iCurrent.ToString()).Dispose();
                         iRetVal++;
                         continue;
                     }

@@ -80,11 +80,8 @@ namespace Rallato.Shared.Nondb
         /// </summary>
         private static string _patientPicturePath = null;
 
-        /// <summary>
-        /// Shared by GetDatabasePath and GetServerDatabasePath. Whichever of them runs first
-        /// decides the value both return after that.
-        /// </summary>
         private static string strDatabasePath = null;
+        private static string strServerDatabasePath = null;
         private static string strServerMachine = null;
         private static string serverIpAddress = null;
         private static string strDocPath = null;
@@ -471,9 +468,8 @@ namespace Rallato.Shared.Nondb
                     // make sure we have a valid folder for out inputs
                     if (keyHandle != null)
                     {
-                        // Only works on HKCU. DeleteSubKey throws when the subkey has children,
-                        // and that error lands in strLastError.
-                        keyHandle.DeleteSubKey(subKey);
+                        // Only works on HKCU. The subkey is deleted with all its children.
+                        keyHandle.DeleteSubKeyTree(subKey);
                     }
                 }
             }
@@ -508,8 +504,7 @@ namespace Rallato.Shared.Nondb
         }
 
         /// <summary>
-        /// Reads only HKCU. strDefault is ignored and an empty string is returned when nothing is
-        /// found.
+        /// Reads only HKCU. strDefault is returned when nothing is found.
         /// </summary>
         public static string GetPatEdSettingsString(string strSection, string strValue, string strDefault)
         {
@@ -522,7 +517,7 @@ namespace Rallato.Shared.Nondb
                 return objValue.ToString();
             }
 
-            return string.Empty;
+            return strDefault;
         }
 
         public static string GetPelneroExePath()
@@ -569,11 +564,9 @@ namespace Rallato.Shared.Nondb
 
         public static string GetServerDatabasePath()
         {
-            // Does nothing if GetDatabasePath already ran, and the reverse is also true, because
-            // both use strDatabasePath.
-            if (strDatabasePath == null)
-                strDatabasePath = GetAppSettingsString(GENERAL_REG_SECTION, @"ServerDataPath", @"C:\Pelnero\Data\");
-            return strDatabasePath;
+            if (strServerDatabasePath == null)
+                strServerDatabasePath = GetAppSettingsString(GENERAL_REG_SECTION, @"ServerDataPath", @"C:\Pelnero\Data\");
+            return strServerDatabasePath;
         }
 
         public static string GetServerMachine()
@@ -889,14 +882,14 @@ namespace Rallato.Shared.Nondb
 
         public static object ReadAppSettings(string section, string valueKey, object defaultvalue)
         {
-            return ReadAppSettings(section, valueKey, defaultvalue, true);
+            return ReadAppSettings(section, valueKey, defaultvalue, false);
         }
 
         public static object ReadAppSettings(string section, string valueKey, object defaultvalue, bool useLocalMachine)
         {
             RegistryKey startkey = Registry.CurrentUser;
             // HKLM is used when running as SYSTEM, for the skip-listed General values, or when
-            // useLocalMachine is set. The two-argument overload always sets it.
+            // useLocalMachine is set.
             if ((RunningAsSYSTEM() || SkipForCurrentUserHive(section, valueKey)) || useLocalMachine)
                 startkey = Registry.LocalMachine;
             var retval = GetRegistryObject(startkey, section, valueKey);

@@ -31,12 +31,12 @@ namespace Rallato.Shared.Nondb
         public static string TruncateText(string text, int textLimit, ref bool wasChanged)
         {
             wasChanged = false;
-            // Input at or past the limit is cut to textLimit-1 characters. For example, with limit
-            // 10 a 10-character text becomes 9. A limit of 0 with empty text throws.
-            if (text.Length >= textLimit)
+            // Input past the limit is cut to textLimit characters. For example, with limit 10 an
+            // 11-character text becomes 10.
+            if (text.Length > textLimit)
             {
                 wasChanged = true;
-                return text.ToString().Substring(0, textLimit - 1);
+                return text.ToString().Substring(0, textLimit);
             }
             return text;
         }

@@ -35,8 +35,9 @@ namespace Example
                 Console.WriteLine("[T] This trace line is dropped unless LogTrace is set");
             }
             string log = RegFuncs.GetExportsPath() + System.Net.Dns.GetHostName() + ".Example.log";
-            Console.WriteLine("Error log " + log + ":");
-            Console.WriteLine(File.ReadAllText(log));
+            Console.WriteLine("Error log " + log + ", its entries between the header and the footer:");
+            string[] logLines = File.ReadAllLines(log);
+            Console.WriteLine(string.Join(Environment.NewLine, logLines, 5, logLines.Length - 9));
 
             bool changed = false;
             Console.WriteLine("Fixed line ends:    " + TextboxCorrection.FixCrLf("a\r\nb", ref changed).Replace("\n", "\\n") + " (changed: " + changed + ")");

@@ -48,6 +48,7 @@ namespace Rallato.Tests
                     Console.WriteLine("[E] disk full");
                     Console.WriteLine("[w] low space");
                     Console.WriteLine("plain detail");
+                    Console.WriteLine("[batch 7] nightly recall run");
                     Console.WriteLine("[T] trace");
                     Console.WriteLine("[N] perf");
                     Console.Write("[C] partial");
@@ -56,10 +57,11 @@ namespace Rallato.Tests
                 string[] lines = File.ReadAllLines(LogFile("JobLog"));
                 Assert.Equal(" ----------------------------------------", lines[0]);
                 Assert.Equal(" -- Log File for Dentrix JobLog", lines[1]);
-                Assert.Equal(new[] { " disk full", " low space", "plain detail", " partial" }, new[] { lines[5], lines[6], lines[7], lines[8] });
-                Assert.Equal(9, lines.Length);
-                Assert.Contains("[H] -- End of Log File for Dentrix JobLog", before.ToString());
-                Assert.EndsWith("after" + Environment.NewLine, before.ToString());
+                Assert.Equal(new[] { " disk full", " low space", "plain detail", "[batch 7] nightly recall run" }, new[] { lines[5], lines[6], lines[7], lines[8] });
+                Assert.Equal(" partial ----------------------------------------", lines[9]);
+                Assert.Equal(" -- End of Log File for Dentrix JobLog", lines[10]);
+                Assert.Equal(13, lines.Length);
+                Assert.Equal("after" + Environment.NewLine, before.ToString());
             });
         }
 

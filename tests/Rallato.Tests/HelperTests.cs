@@ -84,6 +84,8 @@ namespace Rallato.Tests
             Assert.Equal(new[] { 0, 1, 1 }, new[] { years, months, days });
             DateUtilities.DateTimeDifference(new DateTime(2023, 6, 20), new DateTime(2020, 3, 5), out years, out months, out days);
             Assert.Equal(new[] { 3, 3, 15 }, new[] { years, months, days });
+            DateUtilities.DateTimeDifference(new DateTime(2023, 1, 20), new DateTime(2023, 3, 5), out years, out months, out days);
+            Assert.Equal(new[] { 0, 1, 13 }, new[] { years, months, days });
         }
 
         [Fact]
@@ -95,9 +97,9 @@ namespace Rallato.Tests
             Assert.Equal("a\nb", TextboxCorrection.FixCrLf("a\nb", ref changed));
             Assert.False(changed);
 
-            Assert.Equal("123456789", TextboxCorrection.TruncateText("1234567890", 10, ref changed));
+            Assert.Equal("1234567890", TextboxCorrection.TruncateText("12345678901", 10, ref changed));
             Assert.True(changed);
-            Assert.Equal("12345", TextboxCorrection.TruncateText("12345", 10, ref changed));
+            Assert.Equal("1234567890", TextboxCorrection.TruncateText("1234567890", 10, ref changed));
             Assert.False(changed);
         }
 

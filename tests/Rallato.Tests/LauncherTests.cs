@@ -138,13 +138,16 @@ namespace Rallato.Tests
             Assert.Equal(3, RallatoInstanceEnforcementFunctions.GetMaxAllowedInstanceCount(EDentrixModule.PresentSlide));
             Assert.Equal(1, RallatoInstanceEnforcementFunctions.GetMaxAllowedInstanceCount((EDentrixModule)99));
             Assert.False(RallatoInstanceEnforcementFunctions.IsModuleRunning(EDentrixModule.PresentSlide));
-            using (new Mutex(true, "BRIVINO-PresentSlide2"))
-            using (new Mutex(true, "BRIVINO-PresentSlide3"))
-            using (new Mutex(true, "BRIVINO-PresentSlide4"))
+            Mutex[] held = { new Mutex(true, "BRIVINO-PresentSlide2"), new Mutex(true, "BRIVINO-PresentSlide3"), new Mutex(true, "BRIVINO-PresentSlide4") };
+            Assert.True(RallatoInstanceEnforcementFunctions.IsModuleRunning(EDentrixModule.PresentSlide));
+            Assert.Equal(2, RallatoInstanceEnforcementFunctions.ModuleRunningCount(EDentrixModule.PresentSlide));
+            foreach (Mutex mutex in held)
             {
-                Assert.True(RallatoInstanceEnforcementFunctions.IsModuleRunning(EDentrixModule.PresentSlide));
-                Assert.Equal(2, RallatoInstanceEnforcementFunctions.ModuleRunningCount(EDentrixModule.PresentSlide));
+                mutex.ReleaseMutex();
+                mutex.Dispose();
             }
+            Assert.False(RallatoInstanceEnforcementFunctions.IsModuleRunning(EDentrixModule.PresentSlide));
+            Assert.Equal(0, RallatoInstanceEnforcementFunctions.ModuleRunningCount(EDentrixModule.PresentSlide));
         }
     }
 }

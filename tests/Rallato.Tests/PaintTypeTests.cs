@@ -17,7 +17,7 @@ namespace Rallato.Tests
         // backslashes mapped, so each image is also saved where that mapped path points.
         private const string Source = @"F:\3D\AllPaintTypes";
 
-        private static Bitmap MakePng(string name, int size, int seed)
+        private static Bitmap MakePng(string name, int size, int seed, int length = 0)
         {
             Random random = new Random(seed);
             Bitmap bmp = new Bitmap(size, size, PixelFormat.Format32bppArgb);
@@ -26,6 +26,9 @@ namespace Rallato.Tests
                     bmp.SetPixel(x, y, seed == 0 ? Color.Red : Color.FromArgb(255, random.Next(256), random.Next(256), random.Next(256)));
             bmp.Save(Source + "/" + name, ImageFormat.Png);
             bmp.Save("F:/3D/AllPaintTypes/" + name.TrimStart('\\'), ImageFormat.Png);
+            // Zeros after the end of the PNG make an image of exactly a record's capacity.
+            foreach (string file in length > 0 ? new[] { Source + "/" + name, "F:/3D/AllPaintTypes/" + name.TrimStart('\\') } : new string[0])
+                using (FileStream fs = File.OpenWrite(file)) fs.SetLength(length);
             return bmp;
         }
 
@@ -44,13 +47,14 @@ namespace Rallato.Tests
             RegFuncs.WriteAppSettings("General", "ExePath", install, true);
             Directory.CreateDirectory(Source);
             Directory.CreateDirectory("F:/3D/AllPaintTypes");
-            Bitmap surface = MakePng(@"\PERM_BACK_SOLID,SURFACERESTORATION,MO.png", 8, 0);
+            Bitmap surface = MakePng(@"\PERM_BACK_SOLID,SURFACERESTORATION,MO.png", 8, 0, 1000);
             Bitmap crown = MakePng(@"\PRIM_FRONT,CROWNSOLID,.png", 20, 1);
             Bitmap sealant = MakePng(@"\PERM_LEFT,SEALANT,O.png", 36, 2);
             Bitmap pit = MakePng(@"\PERM_BACK,PIT6,.png", 12, 3);
             MakePng(@"\PERM_BACK_SOLID,SURFACERESTORATION,MOD.PNG", 8, 0);
             long[] sizes = Array.ConvertAll(Directory.GetFiles(Source, "*.png"), f => new FileInfo(f).Length);
             Assert.Contains(sizes, s => s < 1000);
+            Assert.Contains(sizes, s => s == 1000);
             Assert.Contains(sizes, s => s > 1000 && s < 3000);
             Assert.Contains(sizes, s => s > 3000);
 

@@ -21,7 +21,8 @@ namespace Rallato.Tests
             Assert.Equal(9u, RegFuncs.GetAppSettingsInt("L1Hive", "Count", 0));
             Assert.Equal("machine", RegFuncs.GetHklmAppSettingsString("L1Hive", "Name", "def"));
             Assert.Equal(7u, RegFuncs.GetHklmAppSettingsInt("L1Hive", "Count", 0));
-            Assert.Equal("machine", RegFuncs.ReadAppSettings("L1Hive", "Name", "def"));
+            Assert.Equal("user", RegFuncs.ReadAppSettings("L1Hive", "Name", "def"));
+            Assert.Equal("machine", RegFuncs.ReadAppSettings("L1Hive", "Name", "def", true));
             Assert.Equal("user", RegFuncs.ReadAppSettings("L1Hive", "Name", "def", false));
 
             Assert.Equal("def", RegFuncs.GetAppSettingsString("L1Hive", "Missing", "def"));
@@ -67,7 +68,7 @@ namespace Rallato.Tests
             RegFuncs.WriteAppSettings(@"L1Sub\Machine", "V", "1", true);
             Assert.Equal(new[] { "machine" }, Lower(RegFuncs.GetSubKeyNames("L1Sub")));
 
-            RegFuncs.WriteAppSettings(@"L1Sub\A", "V", "1");
+            RegFuncs.WriteAppSettings(@"L1Sub\A\Child", "V", "1");
             RegFuncs.WriteAppSettings(@"L1Sub\B", "V", "2");
             RegFuncs.WriteAppSettings("L1Sub", "Value", "x");
             Assert.Equal(new[] { "a", "b" }, Lower(RegFuncs.GetSubKeyNames("L1Sub")));
@@ -90,7 +91,7 @@ namespace Rallato.Tests
         [Fact]
         public void PatientEducationAndExePathSettings()
         {
-            Assert.Equal(string.Empty, RegFuncs.GetPatEdSettingsString("L1PatEd", "PATH", "def"));
+            Assert.Equal("def", RegFuncs.GetPatEdSettingsString("L1PatEd", "PATH", "def"));
             Registry.CurrentUser.CreateSubKey(@"Software\Pelnero Dental Systems, Inc.\DENTRIX Patient Education\L1PatEd").SetValue("PATH", "/pated/");
             Assert.Equal("/pated/", RegFuncs.GetPatEdSettingsString("L1PatEd", "PATH", "def"));
 

@@ -61,7 +61,6 @@ namespace Rallato.Tests
             {
                 string root = StubRoot + "/";
                 Assert.Equal(root + "Data/", RegFuncs.GetDatabasePath());
-                Assert.Equal(root + "Data/", new RegFuncsInstance().GetServerDatabasePath());
                 Assert.Equal(root, RegFuncs.GetCommonPath());
                 Assert.Equal(root + "Doc/", RegFuncs.GetDocPath());
                 Assert.Equal(root + "Export/", RegFuncs.GetExportsPath());
@@ -78,8 +77,8 @@ namespace Rallato.Tests
             Isolated.Run(() =>
             {
                 RegFuncs.WriteAppSettings("General", "ServerDataPath", "/srv/data/", true);
-                Assert.Equal("/srv/data/", RegFuncs.GetServerDatabasePath());
-                Assert.Equal("/srv/data/", RegFuncs.GetDatabasePath());
+                Assert.Equal(StubRoot + "/Data/", RegFuncs.GetDatabasePath());
+                Assert.Equal("/srv/data/", new RegFuncsInstance().GetServerDatabasePath());
             });
         }
 

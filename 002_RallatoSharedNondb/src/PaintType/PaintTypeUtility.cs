@@ -999,7 +999,7 @@ namespace Rallato.Shared.Nondb.PaintType
                         AddIndexRecord(indexKey, indexValue, ref paintTypeDI);
                         #region Actual Writing
                         // calculate the size of the buffer array
-                        if ((br.BaseStream.Length > 0) && (br.BaseStream.Length < 1000))
+                        if ((br.BaseStream.Length > 0) && (br.BaseStream.Length <= 1000))
                         {
                             // input files that are smaller than the 
                             // default size (1000) to accomodate them
@@ -1024,7 +1024,7 @@ namespace Rallato.Shared.Nondb.PaintType
                             full.RecToNextPtr = offset;
                             full.Write(os, indexValue.offset);
                         }
-                        else if ((br.BaseStream.Length > 1000) && (br.BaseStream.Length < 3000))
+                        else if ((br.BaseStream.Length > 1000) && (br.BaseStream.Length <= 3000))
                         {
                             RecordLayout_3K full = new RecordLayout_3K();
                             full.CopyBytes(ref buffer);
@@ -1036,7 +1036,7 @@ namespace Rallato.Shared.Nondb.PaintType
                             full.Write(os, indexValue.offset);
 
                         }
-                        else if ((br.BaseStream.Length > 3000) && (br.BaseStream.Length < 4000))
+                        else if ((br.BaseStream.Length > 3000) && (br.BaseStream.Length <= 4000))
                         {
                             RecordLayout_4K full = new RecordLayout_4K();
                             full.CopyBytes(ref buffer);
@@ -1048,7 +1048,7 @@ namespace Rallato.Shared.Nondb.PaintType
                             full.Write(os, indexValue.offset);
 
                         }
-                        else if ((br.BaseStream.Length > 4000) && (br.BaseStream.Length < 5000))
+                        else if ((br.BaseStream.Length > 4000) && (br.BaseStream.Length <= 5000))
                         {
                             RecordLayout_5K full = new RecordLayout_5K();
                             full.CopyBytes(ref buffer);
@@ -1060,7 +1060,7 @@ namespace Rallato.Shared.Nondb.PaintType
                             full.Write(os, indexValue.offset);
 
                         }
-                        else if ((br.BaseStream.Length > 5000) && (br.BaseStream.Length < 7000))
+                        else if ((br.BaseStream.Length > 5000) && (br.BaseStream.Length <= 7000))
                         {
                             RecordLayout_7K full = new RecordLayout_7K();
                             full.CopyBytes(ref buffer);
@@ -1070,7 +1070,7 @@ namespace Rallato.Shared.Nondb.PaintType
                             full.RecToNextPtr = offset;
                             full.Write(os, indexValue.offset);
                         }
-                        else if ((br.BaseStream.Length > 7000) && (br.BaseStream.Length < 8000))
+                        else if ((br.BaseStream.Length > 7000) && (br.BaseStream.Length <= 8000))
                         {
                             RecordLayout_8K full = new RecordLayout_8K();
                             full.CopyBytes(ref buffer);
@@ -1081,7 +1081,7 @@ namespace Rallato.Shared.Nondb.PaintType
                             full.Write(os, indexValue.offset);
 
                         }
-                        else if ((br.BaseStream.Length > 8000) && (br.BaseStream.Length < 15000))
+                        else if ((br.BaseStream.Length > 8000) && (br.BaseStream.Length <= 15000))
                         {
                             RecordLayout_15K full = new RecordLayout_15K();
                             full.CopyBytes(ref buffer);
@@ -1092,7 +1092,7 @@ namespace Rallato.Shared.Nondb.PaintType
                             full.Write(os, indexValue.offset);
 
                         }
-                        else if ((br.BaseStream.Length > 15000) && (br.BaseStream.Length < 17000))
+                        else if ((br.BaseStream.Length > 15000) && (br.BaseStream.Length <= 17000))
                         {
                             RecordLayout_17K full = new RecordLayout_17K();
                             full.CopyBytes(ref buffer);
@@ -1103,7 +1103,7 @@ namespace Rallato.Shared.Nondb.PaintType
                             full.Write(os, indexValue.offset);
 
                         }
-                        else if ((br.BaseStream.Length > 17000) && (br.BaseStream.Length < 18000))
+                        else if ((br.BaseStream.Length > 17000) && (br.BaseStream.Length <= 18000))
                         {
                             RecordLayout_18K full = new RecordLayout_18K();
                             full.CopyBytes(ref buffer);
@@ -1114,7 +1114,7 @@ namespace Rallato.Shared.Nondb.PaintType
                             full.Write(os, indexValue.offset);
 
                         }
-                        else if ((br.BaseStream.Length > 18000) && (br.BaseStream.Length < 19000))
+                        else if ((br.BaseStream.Length > 18000) && (br.BaseStream.Length <= 19000))
                         {
                             RecordLayout_19K full = new RecordLayout_19K();
                             full.CopyBytes(ref buffer);
@@ -1124,7 +1124,7 @@ namespace Rallato.Shared.Nondb.PaintType
                             full.RecToNextPtr = offset;
                             full.Write(os, indexValue.offset);
                         }
-                        else if ((br.BaseStream.Length > 19000) && (br.BaseStream.Length < 20000))
+                        else if ((br.BaseStream.Length > 19000) && (br.BaseStream.Length <= 20000))
                         {
                             RecordLayout_20K full = new RecordLayout_20K();
                             full.CopyBytes(ref buffer);
@@ -1135,7 +1135,7 @@ namespace Rallato.Shared.Nondb.PaintType
                             full.Write(os, indexValue.offset);
 
                         }
-                        else if ((br.BaseStream.Length > 20000) && (br.BaseStream.Length < 21000))
+                        else if ((br.BaseStream.Length > 20000) && (br.BaseStream.Length <= 21000))
                         {
                             RecordLayout_21K full = new RecordLayout_21K();
                             full.CopyBytes(ref buffer);
@@ -1146,7 +1146,7 @@ namespace Rallato.Shared.Nondb.PaintType
                             full.Write(os, indexValue.offset);
 
                         }
-                        else if ((br.BaseStream.Length > 21000) && (br.BaseStream.Length < 22000))
+                        else if ((br.BaseStream.Length > 21000) && (br.BaseStream.Length <= 22000))
                         {
                             RecordLayout_22K full = new RecordLayout_22K();
                             full.CopyBytes(ref buffer);
@@ -1157,7 +1157,7 @@ namespace Rallato.Shared.Nondb.PaintType
                             full.Write(os, indexValue.offset);
 
                         }
-                        else if ((br.BaseStream.Length > 22000) && (br.BaseStream.Length < 23000))
+                        else if ((br.BaseStream.Length > 22000) && (br.BaseStream.Length <= 23000))
                         {
                             RecordLayout_23K full = new RecordLayout_23K();
                             full.CopyBytes(ref buffer);
@@ -1168,7 +1168,7 @@ namespace Rallato.Shared.Nondb.PaintType
                             full.Write(os, indexValue.offset);
 
                         }
-                        else if ((br.BaseStream.Length > 23000) && (br.BaseStream.Length < 24000))
+                        else if ((br.BaseStream.Length > 23000) && (br.BaseStream.Length <= 24000))
                         {
                             RecordLayout_24K full = new RecordLayout_24K();
                             full.CopyBytes(ref buffer);
@@ -1179,7 +1179,7 @@ namespace Rallato.Shared.Nondb.PaintType
                             full.Write(os, indexValue.offset);
 
                         }
-                        else if ((br.BaseStream.Length > 24000) && (br.BaseStream.Length < 25000))
+                        else if ((br.BaseStream.Length > 24000) && (br.BaseStream.Length <= 25000))
                         {
                             RecordLayout_25K full = new RecordLayout_25K();
                             full.CopyBytes(ref buffer);
@@ -1190,7 +1190,7 @@ namespace Rallato.Shared.Nondb.PaintType
                             full.Write(os, indexValue.offset);
 
                         }
-                        else if ((br.BaseStream.Length > 25000) && (br.BaseStream.Length < 26000))
+                        else if ((br.BaseStream.Length > 25000) && (br.BaseStream.Length <= 26000))
                         {
                             RecordLayout_26K full = new RecordLayout_26K();
                             full.CopyBytes(ref buffer);
@@ -1201,7 +1201,7 @@ namespace Rallato.Shared.Nondb.PaintType
                             full.Write(os, indexValue.offset);
 
                         }
-                        else if ((br.BaseStream.Length > 26000) && (br.BaseStream.Length < 27000))
+                        else if ((br.BaseStream.Length > 26000) && (br.BaseStream.Length <= 27000))
                         {
                             RecordLayout_27K full = new RecordLayout_27K();
                             full.CopyBytes(ref buffer);
@@ -1212,7 +1212,7 @@ namespace Rallato.Shared.Nondb.PaintType
                             full.Write(os, indexValue.offset);
 
                         }
-                        else if ((br.BaseStream.Length > 27000) && (br.BaseStream.Length < 35000))
+                        else if ((br.BaseStream.Length > 27000) && (br.BaseStream.Length <= 35000))
                         {
                             RecordLayout_35K full = new RecordLayout_35K();
                             full.CopyBytes(ref buffer);
@@ -1223,7 +1223,7 @@ namespace Rallato.Shared.Nondb.PaintType
                             full.Write(os, indexValue.offset);
 
                         }
-                        else if ((br.BaseStream.Length > 35000) && (br.BaseStream.Length < 37000))
+                        else if ((br.BaseStream.Length > 35000) && (br.BaseStream.Length <= 37000))
                         {
                             RecordLayout_37K full = new RecordLayout_37K();
                             full.CopyBytes(ref buffer);
