@@ -24,11 +24,13 @@ namespace Rallato.Tests
             for (int x = 0; x < size; x++)
                 for (int y = 0; y < size; y++)
                     bmp.SetPixel(x, y, seed == 0 ? Color.Red : Color.FromArgb(255, random.Next(256), random.Next(256), random.Next(256)));
-            bmp.Save(Source + "/" + name, ImageFormat.Png);
-            bmp.Save("F:/3D/AllPaintTypes/" + name.TrimStart('\\'), ImageFormat.Png);
-            // Zeros after the end of the PNG make an image of exactly a record's capacity.
-            foreach (string file in length > 0 ? new[] { Source + "/" + name, "F:/3D/AllPaintTypes/" + name.TrimStart('\\') } : new string[0])
-                using (FileStream fs = File.OpenWrite(file)) fs.SetLength(length);
+            foreach (string file in new[] { Source + "/" + name, "F:/3D/AllPaintTypes/" + name.TrimStart('\\') })
+            {
+                bmp.Save(file, ImageFormat.Png);
+                // Zeros after the end of the PNG make an image of exactly a record's capacity.
+                if (length > 0)
+                    using (FileStream fs = File.OpenWrite(file)) fs.SetLength(length);
+            }
             return bmp;
         }
 

@@ -138,9 +138,10 @@ namespace CalneVik.SystemInfo
             mem.modules = new List<long>();
             foreach (ManagementObject wmi in Search.Get())
             {
-                mem.size = mem.size + Int64.Parse(wmi["Capacity"].ToString());
+                long capacity = Int64.Parse(wmi["Capacity"].ToString());
+                mem.size = mem.size + capacity;
                 // Each module's own size in KB, in the order WMI returns them.
-                mem.modules.Add(Int64.Parse(wmi["Capacity"].ToString()) / 1024);
+                mem.modules.Add(capacity / 1024);
             }
 
             string searchStr = "SELECT MaxCapacity FROM Win32_PhysicalMemoryArray";
