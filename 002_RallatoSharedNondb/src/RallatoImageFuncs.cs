@@ -38,9 +38,8 @@ namespace Rallato.Shared.Nondb
 
                 try
                 {
-                   // Parsed with the current culture, so the decimal separator follows the
-                   // machine's settings.
-                   m_Version = Convert.ToSingle(sImageVersion);
+                   // The stored version is dotted, so it is parsed with the invariant culture.
+                   m_Version = Convert.ToSingle(sImageVersion, System.Globalization.CultureInfo.InvariantCulture);
                 }
                 catch (OverflowException)
                 {

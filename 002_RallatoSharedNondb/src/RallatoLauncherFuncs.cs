@@ -81,7 +81,8 @@ namespace Rallato.Shared.Nondb
 
             try
             {
-                bRetVal = CreateProcess(a_Application, a_ParamString).Start();
+                using (Process p = CreateProcess(a_Application, a_ParamString))
+                    bRetVal = p.Start();
 
                 // Assumes the name has an extension; with no '.', Substring throws and the catch
                 // reports a launch error even though Start may already have succeeded.
@@ -109,13 +110,14 @@ namespace Rallato.Shared.Nondb
 
             try
             {
-                Process pApp = CreateProcess(a_Application, a_ParamString);
-                
-                if(pApp.Start())
+                using (Process pApp = CreateProcess(a_Application, a_ParamString))
                 {
-                    pApp.WaitForExit();
+                    if(pApp.Start())
+                    {
+                        pApp.WaitForExit();
 
-                    nRetVal = pApp.ExitCode; 
+                        nRetVal = pApp.ExitCode; 
+                    }
                 }
             }
             catch (Exception e)
@@ -178,6 +180,7 @@ namespace Rallato.Shared.Nondb
                 {
                     bRetVal = p.Start();
                 }
+                p.Dispose();
             }
             catch { }
 

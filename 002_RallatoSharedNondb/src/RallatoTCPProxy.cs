@@ -48,7 +48,11 @@ namespace Rallato.Shared.Nondb
         {
             if (m_Proxy != null)
             {
-                ((m_Proxy as IChannel)).Close();
+                // A faulted channel cannot be closed, only aborted.
+                if (((m_Proxy as IChannel)).State == CommunicationState.Faulted)
+                    ((m_Proxy as IChannel)).Abort();
+                else
+                    ((m_Proxy as IChannel)).Close();
             }
             m_Proxy = default(T);
         }
@@ -115,7 +119,11 @@ namespace Rallato.Shared.Nondb
         {
             if (m_Proxy != null)
             {
-                ((m_Proxy as IChannel)).Close();
+                // A faulted channel cannot be closed, only aborted.
+                if (((m_Proxy as IChannel)).State == CommunicationState.Faulted)
+                    ((m_Proxy as IChannel)).Abort();
+                else
+                    ((m_Proxy as IChannel)).Close();
             }
             m_Proxy = default(T);
         }

@@ -851,7 +851,7 @@ namespace Rallato.Shared.Nondb
                 {
                     // It is case sensitive in pulling value out of the registry.  Some setting using Bool and
                     // some using BOOL, so I added this case-insensitive TryParse statement.
-                    return (objValue is Int32) ? ((Int32)objValue != 0) : bool.Parse(objValue.ToString().ToLower());
+                    return (objValue is Int32) ? ((Int32)objValue != 0) : (objValue.ToString() == "1" || (objValue.ToString() != "0" && bool.Parse(objValue.ToString().ToLower())));
                 }
 
                 // if NOT then check the local machine and see if there are any values there
@@ -861,11 +861,11 @@ namespace Rallato.Shared.Nondb
                 {
                     // It is case sensitive in pulling value out of the registry.  Some setting using Bool and
                     // some using BOOL, so I added this ToLower() statement.
-                    return (objValue is Int32) ? ((Int32)objValue != 0) : bool.Parse(objValue.ToString().ToLower());
+                    return (objValue is Int32) ? ((Int32)objValue != 0) : (objValue.ToString() == "1" || (objValue.ToString() != "0" && bool.Parse(objValue.ToString().ToLower())));
                 }
 
-                // This branch is never reached, because a non-null objValue already returned
-                // above.
+                // This branch is never reached, because a non-null objValue, a string "1" or "0"
+                // included, already returned above.
                 if (objValue != null && objValue is String)
                 {
                     return (objValue as string) == "1"; // We've found cases of storing value as a string.
@@ -997,8 +997,7 @@ namespace Rallato.Shared.Nondb
 
             try
             {
-                // CreateSubKey opens the key or creates it. The returned key is never disposed
-                // here.
+                // CreateSubKey opens the key or creates it.
                 RegistryKey objSubKey = hiveKey.CreateSubKey(PELNERO_SUBKEYPATH + @section);
                 if (objSubKey != null)
                 {
@@ -1012,6 +1011,7 @@ namespace Rallato.Shared.Nondb
                     {
                         objSubKey.SetValue(valueKey, valueItem);
                     }
+                    objSubKey.Close();
                 }
             }
             catch (Exception exc)
@@ -1054,6 +1054,7 @@ namespace Rallato.Shared.Nondb
                     {
                         regKey.SetValue("UserLexFiles", userLexFiles, RegistryValueKind.String);
                     }
+                    regKey.Close();
                 }
             }
             catch (Exception e)

@@ -59,13 +59,14 @@ namespace Rallato.Shared.Nondb
 
         public String GetCurrentSigningDeviceId()
         {
-            // The key is opened writable only to read from it, so without HKLM write access this
-            // can fail.
-            RegistryKey SignatureKey = Registry.LocalMachine.OpenSubKey(SELECTEDEVICE, true);
-            if (SignatureKey != null)
+            // Opened read-only, so a user without HKLM write access can read it.
+            using (RegistryKey SignatureKey = Registry.LocalMachine.OpenSubKey(SELECTEDEVICE, false))
             {
-                // Found : Get
-                return (string)SignatureKey.GetValue("SelectedDeviceId", DEFAULTDEVICEID);
+                if (SignatureKey != null)
+                {
+                    // Found : Get
+                    return (string)SignatureKey.GetValue("SelectedDeviceId", DEFAULTDEVICEID);
+                }
             }
             return DEFAULTDEVICEID;
         }
@@ -80,6 +81,7 @@ namespace Rallato.Shared.Nondb
             if (SignatureKey != null)
             {
                 SignatureKey.SetValue("SelectedDeviceId", deviceId);
+                SignatureKey.Close();
             }
         }
 
@@ -89,13 +91,15 @@ namespace Rallato.Shared.Nondb
 
             // Device subkeys are named by device id. A missing key or missing DLL value gives an
             // empty string or null, not an exception.
-            Keys = Registry.LocalMachine.OpenSubKey(DEVICELOCATION, true);
+            Keys = Registry.LocalMachine.OpenSubKey(DEVICELOCATION, false);
             if (Keys != null)
             {
-                Keys = Keys.OpenSubKey(deviceID);
+                using (RegistryKey Devices = Keys)
+                    Keys = Devices.OpenSubKey(deviceID);
                 if (Keys != null)
                 {
-                    return (string)Keys.GetValue("DLL");
+                    using (Keys)
+                        return (string)Keys.GetValue("DLL");
                 }
 
             }
@@ -118,6 +122,7 @@ namespace Rallato.Shared.Nondb
             {
                 regKey.SetValue("DESC", description);
                 regKey.SetValue("DLL", dllPath);
+                regKey.Close();
                 return true;
             }
             return false;
@@ -130,6 +135,7 @@ namespace Rallato.Shared.Nondb
             RegistryKey regKey = Registry.LocalMachine.OpenSubKey(Key, true);
             if (regKey != null)
             {
+                regKey.Close();
                 // DeleteSubKey throws if the device key has children.
                 Registry.LocalMachine.DeleteSubKey(Key);
             }
@@ -147,7 +153,7 @@ namespace Rallato.Shared.Nondb
             //    TopazSigPlus
             // Each device subkey holds a "DLL" string value with the driver path.
 
-            Keys = Registry.LocalMachine.OpenSubKey(DEVICELOCATION, true);
+            Keys = Registry.LocalMachine.OpenSubKey(DEVICELOCATION, false);
             if (Keys != null)
             {
                 deviceNameIds = Keys.GetSubKeyNames();   //deviceId is the same stored in SELECTEDEVICE

@@ -133,6 +133,16 @@ namespace Rallato.Tests
                 Assert.Equal(4.2f, RallatoImageFuncs.ImageGetVersion());
                 RegFuncs.DeleteRegistryObject("GENERAL", "DXIMAGE");
             });
+            Isolated.Run(() =>
+            {
+                // A comma decimal separator still reads the stored dotted version.
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                RegFuncs.WriteAppSettings("GENERAL", "DXIMAGE", 1);
+                RegFuncs.WriteAppSettings("IMAGE", "VERSION", "3.5");
+                Assert.False(RallatoImageFuncs.ImageInstalled());
+                Assert.Equal(3.5f, RallatoImageFuncs.ImageGetVersion());
+                RegFuncs.DeleteRegistryObject("GENERAL", "DXIMAGE");
+            });
         }
 
         [Fact]

@@ -53,6 +53,7 @@ namespace Rallato.Tests
             Bitmap crown = MakePng(@"\PRIM_FRONT,CROWNSOLID,.png", 20, 1);
             Bitmap sealant = MakePng(@"\PERM_LEFT,SEALANT,O.png", 36, 2);
             Bitmap pit = MakePng(@"\PERM_BACK,PIT6,.png", 12, 3);
+            MakePng(@"\PERM_LEFT,SEALANT,M.png", 8, 4, 40000);
             MakePng(@"\PERM_BACK_SOLID,SURFACERESTORATION,MOD.PNG", 8, 0);
             long[] sizes = Array.ConvertAll(Directory.GetFiles(Source, "*.png"), f => new FileInfo(f).Length);
             Assert.Contains(sizes, s => s < 1000);
@@ -76,6 +77,9 @@ namespace Rallato.Tests
             AssertSamePixels(crown, ptu.ReadData(36, (int)EPaintType.kPainttypeDataCrownsolid, none, none, none, ref file));
             AssertSamePixels(sealant, ptu.ReadData(5, (int)EPaintType.kPainttypeDataSealant, EPaint2DSurfMaskFlags.kO, none, none, ref file));
             Exception notFound = Assert.Throws<Exception>(() => ptu.ReadData(12, (int)EPaintType.kPainttypeDataSealant, EPaint2DSurfMaskFlags.kO, none, none, ref file));
+            Assert.Equal("data not found", notFound.Message);
+            // No record holds an image over 37000 bytes, so it is not found rather than read wrongly.
+            notFound = Assert.Throws<Exception>(() => ptu.ReadData(5, (int)EPaintType.kPainttypeDataSealant, EPaint2DSurfMaskFlags.kM, none, none, ref file));
             Assert.Equal("data not found", notFound.Message);
             Assert.Throws<Exception>(() => ptu.ReadData(3, (int)EPaintType.kPainttypeData2DRestorasurf, EPaint2DSurfMaskFlags.kM | EPaint2DSurfMaskFlags.kO | EPaint2DSurfMaskFlags.kD, none, none, ref file));
             Assert.Throws<Exception>(() => ptu.ReadData(53, (int)EPaintType.kPainttypeDataCrownsolid, none, none, none, ref file));

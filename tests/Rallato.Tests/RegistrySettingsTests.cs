@@ -53,11 +53,15 @@ namespace Rallato.Tests
             RegFuncs.WriteAppSettings("L1Bool", "Text", "True");
             RegFuncs.WriteAppSettings("L1Bool", "Upper", "FALSE", true);
             RegFuncs.WriteAppSettings("L1Bool", "Bad", "yes");
+            RegFuncs.WriteAppSettings("L1Bool", "TextOne", "1");
+            RegFuncs.WriteAppSettings("L1Bool", "TextZero", "0", true);
             Assert.True(RegFuncs.GetAppSettingsBool("L1Bool", "One", false));
             Assert.False(RegFuncs.GetAppSettingsBool("L1Bool", "Zero", true));
             Assert.True(RegFuncs.GetAppSettingsBool("L1Bool", "Text", false));
             Assert.False(RegFuncs.GetAppSettingsBool("L1Bool", "Upper", true));
             Assert.True(RegFuncs.GetAppSettingsBool("L1Bool", "Bad", true));
+            Assert.True(RegFuncs.GetAppSettingsBool("L1Bool", "TextOne", false));
+            Assert.False(RegFuncs.GetAppSettingsBool("L1Bool", "TextZero", true));
             Assert.True(RegFuncs.GetAppSettingsBool("L1Bool", "Missing", true));
         }
 

@@ -39,11 +39,11 @@ namespace Rallato.Shared.Nondb.PaintType
                     {
                         if (m_instance == null)
                         {// if no instance loaded previously
-                            m_instance = new PaintTypeUtility();
                             PaintTypeUtility.m_mCodes = MODCodes.Instance;
                             PaintTypeUtility.m_tCodes = TeethCodes.Instance;
                             PaintTypeUtility.m_pCodes = PaintTypeCodes.Instance;
                             PaintTypeUtility.m_temporaryBitmaps = new ArrayList();
+                            m_instance = new PaintTypeUtility();
                         }
                     }
                 }
@@ -87,7 +87,7 @@ namespace Rallato.Shared.Nondb.PaintType
                 if (s1.Equals(String.Empty))
                     return -1;
                 if (s2.Equals(String.Empty))
-                    return -1;
+                    return 1;
 
                 // The first-character test is made before the loop, so "_X" always sorts before
                 // "1X" or "AX" whatever follows.
@@ -168,7 +168,7 @@ namespace Rallato.Shared.Nondb.PaintType
                 }
                 while (true);
 
-                return -1;
+                return 1;
             }
 
             /// <summary>
@@ -544,9 +544,8 @@ namespace Rallato.Shared.Nondb.PaintType
             RecordLayout.IndexKey ik = new RecordLayout.IndexKey();
 
             #region Read indexValue
-            // The whole index file is read on every lookup. FileShare.None means a second lookup
-            // running at the same moment fails to open it.
-            FileStream f = new FileStream(GetInstallDir() + "PaintTypesBitmap.idx", FileMode.Open, FileAccess.Read, FileShare.None);
+            // The whole index file is read on every lookup; lookups at the same moment share it.
+            FileStream f = new FileStream(GetInstallDir() + "PaintTypesBitmap.idx", FileMode.Open, FileAccess.Read, FileShare.Read);
             Hashtable h;
             BinaryFormatter deHash = new BinaryFormatter();
             try
@@ -1234,10 +1233,15 @@ namespace Rallato.Shared.Nondb.PaintType
                             full.Write(os, indexValue.offset);
 
                         }
+                        else
+                        {
+                            // No record holds an empty image or one over 37000 bytes, so it is not indexed.
+                            paintTypeDI.Remove(indexKey);
+                        }
                         #endregion
-                        br.Close();
-                        fsi.Close();
                     } //PopulateKeyStruct ends
+                    br.Close();
+                    fsi.Close();
                 }
             }
             #endregion
