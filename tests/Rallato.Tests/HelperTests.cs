@@ -118,6 +118,8 @@ namespace Rallato.Tests
         {
             Isolated.Run(() =>
             {
+                // A comma decimal separator still reads the stored dotted version.
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
                 Assert.False(RallatoImageFuncs.ImageInstalled());
                 RegFuncs.WriteAppSettings("GENERAL", "DXIMAGE", 1);
                 RegFuncs.WriteAppSettings("IMAGE", "VERSION", "3.5");
@@ -131,16 +133,6 @@ namespace Rallato.Tests
                 RegFuncs.WriteAppSettings("IMAGE", "VERSION", "4.2");
                 Assert.True(RallatoImageFuncs.ImageInstalled());
                 Assert.Equal(4.2f, RallatoImageFuncs.ImageGetVersion());
-                RegFuncs.DeleteRegistryObject("GENERAL", "DXIMAGE");
-            });
-            Isolated.Run(() =>
-            {
-                // A comma decimal separator still reads the stored dotted version.
-                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
-                RegFuncs.WriteAppSettings("GENERAL", "DXIMAGE", 1);
-                RegFuncs.WriteAppSettings("IMAGE", "VERSION", "3.5");
-                Assert.False(RallatoImageFuncs.ImageInstalled());
-                Assert.Equal(3.5f, RallatoImageFuncs.ImageGetVersion());
                 RegFuncs.DeleteRegistryObject("GENERAL", "DXIMAGE");
             });
         }
