@@ -252,26 +252,26 @@ namespace Rallato.Shared.Nondb.PaintType
             #region get file's components
             int iStart = filename.LastIndexOf("\\") + 1;
             int iLength = ((filename.Length) - iStart);
-            string slash = filename.Substring(iStart, iLength);
+            string namePart = filename.Substring(iStart, iLength);
             // The file name must contain at least two commas. Part 0 holds the tooth group and an
             // optional fill style joined by '_', part 1 the paint type, and part 2 the surfaces
             // joined by '-'. A name with fewer parts throws IndexOutOfRangeException here rather
             // than returning false.
-            string[] files = slash.Split(',');
-            string[] fileName = files[0].Split(new char[] { '_' });
+            string[] nameParts = namePart.Split(',');
+            string[] groupParts = nameParts[0].Split(new char[] { '_' });
             // Each '-' separated piece of part 2 becomes one surface mask, so "MO-D" yields mod1 =
             // M|O and mod2 = D.
-            string[] fileRest = files[2].Split(new char[] { '-' });
+            string[] surfacePieces = nameParts[2].Split(new char[] { '-' });
 
             #endregion
 
             #region Teeth
             // Each group name is keyed by one representative tooth code. PopulateReadKey must map
             // every real tooth to the same representative, or its lookup finds no entry.
-            switch (fileName[0])
+            switch (groupParts[0])
             {
                 case "PRIM":
-                    switch (fileName[1])
+                    switch (groupParts[1])
                     {
                         case "BACK":
                             indexKey.teethno = (int)(m_tCodes.Item(ERallatoToothNumber.kToothNum_33));
@@ -286,10 +286,10 @@ namespace Rallato.Shared.Nondb.PaintType
                             indexKey.teethno = (int)(m_tCodes.Item(ERallatoToothNumber.kToothNum_50));
                             break;
                         default: return false;
-                    }//fileName[1];
+                    }//groupParts[1];
                     break;
                 case "PERM":
-                    switch (fileName[1])
+                    switch (groupParts[1])
                     {
                         case "BACK":
                             indexKey.teethno = (int)(m_tCodes.Item(ERallatoToothNumber.kToothNum_1));
@@ -312,24 +312,24 @@ namespace Rallato.Shared.Nondb.PaintType
                             break;
                         default: return false;
 
-                    }//fileName[1];
+                    }//groupParts[1];
                     break;
                 default: return false;
 
-            }//fileName[0];			
+            }//groupParts[0];			
             #endregion
 
             #region PaintType
-            slash = files[1];
+            namePart = nameParts[1];
             // Tests are substring matches checked in order, so longer names must come before names
             // they contain. "34CROWNHATCHED" and "34CROWNOUTLINE" precede "34CROWN", and all three
             // precede "CROWNHATCHED"; reordering them would file a 3/4-crown image under the wrong
             // type.
-            if (slash.IndexOf("SURFACERESTORATION", 0) > -1)
+            if (namePart.IndexOf("SURFACERESTORATION", 0) > -1)
             {
                 // Only surface restorations read a fill style from part 0, so their names need a
                 // third '_' token such as SOLID, DOT or HATCHED; without it this indexing throws.
-                switch (fileName[2])
+                switch (groupParts[2])
                 {
                     case "SOLID":
                         indexKey.painttype = (int)(m_pCodes.Item(EPaintType.kPainttypeData2DRestorasurf));
@@ -346,88 +346,88 @@ namespace Rallato.Shared.Nondb.PaintType
                     default: return false;
                 }
             }
-            else if (slash.IndexOf("FRACTURED", 0) > -1)
+            else if (namePart.IndexOf("FRACTURED", 0) > -1)
             {
                 indexKey.painttype = (int)(m_pCodes.Item(EPaintType.kPainttypeDataFracture));
 
             }
-            else if (slash.IndexOf("NONFUNCTIONAL", 0) > -1)
+            else if (namePart.IndexOf("NONFUNCTIONAL", 0) > -1)
             {
                 indexKey.painttype = (int)(m_pCodes.Item(EPaintType.kPainttypeDataNonfunctional));
 
             }
-            else if (slash.IndexOf("UNERUPTED", 0) > -1)
+            else if (namePart.IndexOf("UNERUPTED", 0) > -1)
             {
                 indexKey.painttype = (int)(m_pCodes.Item(EPaintType.kPainttypeDataUnerupted));
 
             }
-            else if (slash.IndexOf("DRIFTINGMESIAL", 0) > -1)
+            else if (namePart.IndexOf("DRIFTINGMESIAL", 0) > -1)
             {
                 indexKey.painttype = (int)(m_pCodes.Item(EPaintType.kPainttypeDataDrifting2mesial));
 
             }
 
-            else if (slash.IndexOf("DRIFTINGDISTAL", 0) > -1)
+            else if (namePart.IndexOf("DRIFTINGDISTAL", 0) > -1)
             {
                 indexKey.painttype = (int)(m_pCodes.Item(EPaintType.kPainttypeDataDrifting2distal));
 
             }
-            else if (slash.IndexOf("34CROWNHATCHED", 0) > -1)
+            else if (namePart.IndexOf("34CROWNHATCHED", 0) > -1)
             {
                 indexKey.painttype = (int)(m_pCodes.Item(EPaintType.kPainttypeData34crownhatched));
 
             }
-            else if (slash.IndexOf("34CROWNOUTLINE", 0) > -1)
+            else if (namePart.IndexOf("34CROWNOUTLINE", 0) > -1)
             {
                 indexKey.painttype = (int)(m_pCodes.Item(EPaintType.kPainttypeData34crownoutline));
 
             }
-            else if (slash.IndexOf("34CROWN", 0) > -1)
+            else if (namePart.IndexOf("34CROWN", 0) > -1)
             {
                 indexKey.painttype = (int)(m_pCodes.Item(EPaintType.kPainttypeData34crown));
 
             }
-            else if (slash.IndexOf("SEALANT", 0) > -1)
+            else if (namePart.IndexOf("SEALANT", 0) > -1)
             {
                 indexKey.painttype = (int)(m_pCodes.Item(EPaintType.kPainttypeDataSealant));
 
             }
-            else if (slash.IndexOf("CROWNHATCHED", 0) > -1)
+            else if (namePart.IndexOf("CROWNHATCHED", 0) > -1)
             {
                 indexKey.painttype = (int)(m_pCodes.Item(EPaintType.kPainttypeDataCrownhatch));
 
             }
-            else if (slash.IndexOf("CROWNSOLID", 0) > -1)
+            else if (namePart.IndexOf("CROWNSOLID", 0) > -1)
             {
                 indexKey.painttype = (int)(m_pCodes.Item(EPaintType.kPainttypeDataCrownsolid));
 
             }
-            else if (slash.IndexOf("EXTRACTION", 0) > -1)
+            else if (namePart.IndexOf("EXTRACTION", 0) > -1)
             {
                 indexKey.painttype = (int)(m_pCodes.Item(EPaintType.kPainttypeDataExtraction));
 
             }
-            else if (slash.IndexOf("ABRASION", 0) > -1)
+            else if (namePart.IndexOf("ABRASION", 0) > -1)
             {
                 indexKey.painttype = (int)(m_pCodes.Item(EPaintType.kPainttype2DDataAbrasion));
 
             }
-            else if (slash.IndexOf("INLAYDOTTED", 0) > -1)
+            else if (namePart.IndexOf("INLAYDOTTED", 0) > -1)
             {
                 indexKey.painttype = (int)(m_pCodes.Item(EPaintType.kPainttype2DDataDottedInlay));
 
             }
-            else if (slash.IndexOf("INLAYHATCHED", 0) > -1)
+            else if (namePart.IndexOf("INLAYHATCHED", 0) > -1)
             {
                 indexKey.painttype = (int)(m_pCodes.Item(EPaintType.kPainttype2DDataHatchedInlay));
 
             }
-            else if (slash.IndexOf("INLAYSOLID", 0) > -1)
+            else if (namePart.IndexOf("INLAYSOLID", 0) > -1)
             {
                 indexKey.painttype = (int)(m_pCodes.Item(EPaintType.kPainttype2DDataSolidInlay));
 
             }
-            else if (IsPitOrCusp(slash))
+            else if (IsPitOrCusp(namePart))
             {
                 indexKey.painttype = (int)(m_pCodes.Item(EPaintType.kPainttypeDefault));
             }
@@ -437,44 +437,44 @@ namespace Rallato.Shared.Nondb.PaintType
             }
             #endregion
 
-            #region MODs and Other Shit
+            #region Surfaces, Pits and Cusps
 
             // For pit and cusp images the location name sits in part 1, not part 2, so the surface
             // text is taken from the paint-type part.
             if (indexKey.painttype == (int)m_pCodes.Item(EPaintType.kPainttypeDefault))
-            { slash = files[1]; }
+            { namePart = nameParts[1]; }
             else
-            { slash = files[2]; }
-            if (!IsPitOrCusp(slash))
+            { namePart = nameParts[2]; }
+            if (!IsPitOrCusp(namePart))
             {
                 // iterate thru all surfaces
-                for (int i = 0; i < fileRest.Length; i++)
+                for (int i = 0; i < surfacePieces.Length; i++)
                 {
-                    slash = fileRest[i]; // portion of file name regarding surface and file extension
+                    namePart = surfacePieces[i]; // portion of file name regarding surface and file extension
 		
                     // An empty piece (for example between "--") leaves its mod field at the value
                     // it started with, which is the default of a new key.
                     EPaint2DSurfMaskFlags modCode = (EPaint2DSurfMaskFlags)0;
 
-                    if (slash.Length > 0)
+                    if (namePart.Length > 0)
                     {	// extract surface restoration table information in filename
-                        char[] mod = slash.Substring(0, slash.Length).ToCharArray();
+                        char[] mod = namePart.ToCharArray();
                 
                         // Letters are kept in the order of the known surface mask list and any
                         // other characters are dropped. Because the flags are OR-ed, repeated or
                         // reordered letters give the same mask: "OMM" and "MO" both give M|O.
-                        ArrayList osm = MODCodesData.GetAllSurfaceMasks();
-                        ArrayList pam = new ArrayList(mod);
-                        ArrayList his = new ArrayList();
-                        for (int j = 0; j < osm.Count; j++)
+                        ArrayList allSurfaceMasks = MODCodesData.GetAllSurfaceMasks();
+                        ArrayList pieceLetters = new ArrayList(mod);
+                        ArrayList knownLetters = new ArrayList();
+                        for (int j = 0; j < allSurfaceMasks.Count; j++)
                         {
-                            if (pam.IndexOf(osm[j]) >= 0)
-                                his.Add(osm[j]);
+                            if (pieceLetters.IndexOf(allSurfaceMasks[j]) >= 0)
+                                knownLetters.Add(allSurfaceMasks[j]);
                         }
-                        char[] maska = (char[])his.ToArray(typeof(char));
-                        for (int j = 0; j < maska.Length; j++)
+                        char[] maskLetters = (char[])knownLetters.ToArray(typeof(char));
+                        for (int j = 0; j < maskLetters.Length; j++)
                         {
-                            switch (maska[j])
+                            switch (maskLetters[j])
                             {
                                 case 'M': modCode |= EPaint2DSurfMaskFlags.kM; break;
                                 case 'O': modCode |= EPaint2DSurfMaskFlags.kO; break;
@@ -509,25 +509,25 @@ namespace Rallato.Shared.Nondb.PaintType
                 // cusp or pit flag in mod1. A reader asking for one must pass the
                 // surface-restoration type and that flag as sr1.
                 indexKey.painttype = (int)(m_pCodes.Item(EPaintType.kPainttypeData2DRestorasurf));
-                if (slash.IndexOf("DISTOLINGUALCUSP", 0) > -1)
+                if (namePart.IndexOf("DISTOLINGUALCUSP", 0) > -1)
                     indexKey.mod1 |= EPaint2DSurfMaskFlags.kCuspD;
-                else if (slash.IndexOf("DISTOBUCCALCUSP", 0) > -1)
+                else if (namePart.IndexOf("DISTOBUCCALCUSP", 0) > -1)
                     indexKey.mod1 |= EPaint2DSurfMaskFlags.kCuspB;
-                else if (slash.IndexOf("MESIOLINGUALCUSP", 0) > -1)
+                else if (namePart.IndexOf("MESIOLINGUALCUSP", 0) > -1)
                     indexKey.mod1 |= EPaint2DSurfMaskFlags.kCuspM;
-                else if (slash.IndexOf("MESIOBUCCALCUSP", 0) > -1)
+                else if (namePart.IndexOf("MESIOBUCCALCUSP", 0) > -1)
                     indexKey.mod1 |= EPaint2DSurfMaskFlags.kCuspL;
-                else if (slash.IndexOf("PIT6", 0) > -1)
+                else if (namePart.IndexOf("PIT6", 0) > -1)
                     indexKey.mod1 |= EPaint2DSurfMaskFlags.kPit6;
-                else if (slash.IndexOf("PIT5", 0) > -1)
+                else if (namePart.IndexOf("PIT5", 0) > -1)
                     indexKey.mod1 |= EPaint2DSurfMaskFlags.kPit5;
-                else if (slash.IndexOf("PIT4", 0) > -1)
+                else if (namePart.IndexOf("PIT4", 0) > -1)
                     indexKey.mod1 |= EPaint2DSurfMaskFlags.kPit4;
-                else if (slash.IndexOf("PIT3", 0) > -1)
+                else if (namePart.IndexOf("PIT3", 0) > -1)
                     indexKey.mod1 |= EPaint2DSurfMaskFlags.kPit3;
-                else if (slash.IndexOf("PIT2", 0) > -1)
+                else if (namePart.IndexOf("PIT2", 0) > -1)
                     indexKey.mod1 |= EPaint2DSurfMaskFlags.kPit2;
-                else if (slash.IndexOf("PIT1", 0) > -1)
+                else if (namePart.IndexOf("PIT1", 0) > -1)
                     indexKey.mod1 |= EPaint2DSurfMaskFlags.kPit1;
             }
             #endregion
@@ -566,7 +566,7 @@ namespace Rallato.Shared.Nondb.PaintType
 
             #region Filter-In RecordLayout.IndexKey
 
-            #region Teteh
+            #region Teeth
             // Every tooth number is reduced to the representative tooth of its image group.
             // Permanent teeth map to 1, 4 or 6 and primary teeth to 33 or 35, matching the group
             // names used when the index was built.
@@ -833,15 +833,15 @@ namespace Rallato.Shared.Nondb.PaintType
             }	
 		#endregion
 
-            #region Other Shit
+            #region Surfaces
             ik.mod1 = sr1;
             ik.mod2 = sr2;
             ik.mod3 = sr3;
             // A mask flag of 0x8000 that passed through a 16-bit signed value arrives as -32768,
             // since (short)0x8000 == -32768. It is restored to the positive value the index was
             // keyed with. Only mod1 gets this remapping.
-            if ((int)sr1 == -32768) // '-32768' is out of the EPaint2DSurfMaskFlags range, so it is mapped to 32768
-                ik.mod1 = (Rallato.Common.Mouth.EPaint2DSurfMaskFlags)32768;
+            if ((int)sr1 == short.MinValue) // short.MinValue is out of the EPaint2DSurfMaskFlags range, so it is mapped to kPit6
+                ik.mod1 = EPaint2DSurfMaskFlags.kPit6;
             #endregion
             #endregion
 
@@ -998,7 +998,7 @@ namespace Rallato.Shared.Nondb.PaintType
                         AddIndexRecord(indexKey, indexValue, ref paintTypeDI);
                         #region Actual Writing
                         // calculate the size of the buffer array
-                        if ((br.BaseStream.Length > 0) && (br.BaseStream.Length <= 1000))
+                        if ((br.BaseStream.Length > 0) && (br.BaseStream.Length <= _1K))
                         {
                             // input files that are smaller than the 
                             // default size (1000) to accomodate them
@@ -1023,7 +1023,7 @@ namespace Rallato.Shared.Nondb.PaintType
                             full.RecToNextPtr = offset;
                             full.Write(os, indexValue.offset);
                         }
-                        else if ((br.BaseStream.Length > 1000) && (br.BaseStream.Length <= 3000))
+                        else if ((br.BaseStream.Length > _1K) && (br.BaseStream.Length <= _3K))
                         {
                             RecordLayout_3K full = new RecordLayout_3K();
                             full.CopyBytes(ref buffer);
@@ -1035,7 +1035,7 @@ namespace Rallato.Shared.Nondb.PaintType
                             full.Write(os, indexValue.offset);
 
                         }
-                        else if ((br.BaseStream.Length > 3000) && (br.BaseStream.Length <= 4000))
+                        else if ((br.BaseStream.Length > _3K) && (br.BaseStream.Length <= _4K))
                         {
                             RecordLayout_4K full = new RecordLayout_4K();
                             full.CopyBytes(ref buffer);
@@ -1047,7 +1047,7 @@ namespace Rallato.Shared.Nondb.PaintType
                             full.Write(os, indexValue.offset);
 
                         }
-                        else if ((br.BaseStream.Length > 4000) && (br.BaseStream.Length <= 5000))
+                        else if ((br.BaseStream.Length > _4K) && (br.BaseStream.Length <= _5K))
                         {
                             RecordLayout_5K full = new RecordLayout_5K();
                             full.CopyBytes(ref buffer);
@@ -1059,7 +1059,7 @@ namespace Rallato.Shared.Nondb.PaintType
                             full.Write(os, indexValue.offset);
 
                         }
-                        else if ((br.BaseStream.Length > 5000) && (br.BaseStream.Length <= 7000))
+                        else if ((br.BaseStream.Length > _5K) && (br.BaseStream.Length <= _7K))
                         {
                             RecordLayout_7K full = new RecordLayout_7K();
                             full.CopyBytes(ref buffer);
@@ -1069,7 +1069,7 @@ namespace Rallato.Shared.Nondb.PaintType
                             full.RecToNextPtr = offset;
                             full.Write(os, indexValue.offset);
                         }
-                        else if ((br.BaseStream.Length > 7000) && (br.BaseStream.Length <= 8000))
+                        else if ((br.BaseStream.Length > _7K) && (br.BaseStream.Length <= _8K))
                         {
                             RecordLayout_8K full = new RecordLayout_8K();
                             full.CopyBytes(ref buffer);
@@ -1080,7 +1080,7 @@ namespace Rallato.Shared.Nondb.PaintType
                             full.Write(os, indexValue.offset);
 
                         }
-                        else if ((br.BaseStream.Length > 8000) && (br.BaseStream.Length <= 15000))
+                        else if ((br.BaseStream.Length > _8K) && (br.BaseStream.Length <= _15K))
                         {
                             RecordLayout_15K full = new RecordLayout_15K();
                             full.CopyBytes(ref buffer);
@@ -1091,7 +1091,7 @@ namespace Rallato.Shared.Nondb.PaintType
                             full.Write(os, indexValue.offset);
 
                         }
-                        else if ((br.BaseStream.Length > 15000) && (br.BaseStream.Length <= 17000))
+                        else if ((br.BaseStream.Length > _15K) && (br.BaseStream.Length <= _17K))
                         {
                             RecordLayout_17K full = new RecordLayout_17K();
                             full.CopyBytes(ref buffer);
@@ -1102,7 +1102,7 @@ namespace Rallato.Shared.Nondb.PaintType
                             full.Write(os, indexValue.offset);
 
                         }
-                        else if ((br.BaseStream.Length > 17000) && (br.BaseStream.Length <= 18000))
+                        else if ((br.BaseStream.Length > _17K) && (br.BaseStream.Length <= _18K))
                         {
                             RecordLayout_18K full = new RecordLayout_18K();
                             full.CopyBytes(ref buffer);
@@ -1113,7 +1113,7 @@ namespace Rallato.Shared.Nondb.PaintType
                             full.Write(os, indexValue.offset);
 
                         }
-                        else if ((br.BaseStream.Length > 18000) && (br.BaseStream.Length <= 19000))
+                        else if ((br.BaseStream.Length > _18K) && (br.BaseStream.Length <= _19K))
                         {
                             RecordLayout_19K full = new RecordLayout_19K();
                             full.CopyBytes(ref buffer);
@@ -1123,7 +1123,7 @@ namespace Rallato.Shared.Nondb.PaintType
                             full.RecToNextPtr = offset;
                             full.Write(os, indexValue.offset);
                         }
-                        else if ((br.BaseStream.Length > 19000) && (br.BaseStream.Length <= 20000))
+                        else if ((br.BaseStream.Length > _19K) && (br.BaseStream.Length <= _20K))
                         {
                             RecordLayout_20K full = new RecordLayout_20K();
                             full.CopyBytes(ref buffer);
@@ -1134,7 +1134,7 @@ namespace Rallato.Shared.Nondb.PaintType
                             full.Write(os, indexValue.offset);
 
                         }
-                        else if ((br.BaseStream.Length > 20000) && (br.BaseStream.Length <= 21000))
+                        else if ((br.BaseStream.Length > _20K) && (br.BaseStream.Length <= _21K))
                         {
                             RecordLayout_21K full = new RecordLayout_21K();
                             full.CopyBytes(ref buffer);
@@ -1145,7 +1145,7 @@ namespace Rallato.Shared.Nondb.PaintType
                             full.Write(os, indexValue.offset);
 
                         }
-                        else if ((br.BaseStream.Length > 21000) && (br.BaseStream.Length <= 22000))
+                        else if ((br.BaseStream.Length > _21K) && (br.BaseStream.Length <= _22K))
                         {
                             RecordLayout_22K full = new RecordLayout_22K();
                             full.CopyBytes(ref buffer);
@@ -1156,7 +1156,7 @@ namespace Rallato.Shared.Nondb.PaintType
                             full.Write(os, indexValue.offset);
 
                         }
-                        else if ((br.BaseStream.Length > 22000) && (br.BaseStream.Length <= 23000))
+                        else if ((br.BaseStream.Length > _22K) && (br.BaseStream.Length <= _23K))
                         {
                             RecordLayout_23K full = new RecordLayout_23K();
                             full.CopyBytes(ref buffer);
@@ -1167,7 +1167,7 @@ namespace Rallato.Shared.Nondb.PaintType
                             full.Write(os, indexValue.offset);
 
                         }
-                        else if ((br.BaseStream.Length > 23000) && (br.BaseStream.Length <= 24000))
+                        else if ((br.BaseStream.Length > _23K) && (br.BaseStream.Length <= _24K))
                         {
                             RecordLayout_24K full = new RecordLayout_24K();
                             full.CopyBytes(ref buffer);
@@ -1178,7 +1178,7 @@ namespace Rallato.Shared.Nondb.PaintType
                             full.Write(os, indexValue.offset);
 
                         }
-                        else if ((br.BaseStream.Length > 24000) && (br.BaseStream.Length <= 25000))
+                        else if ((br.BaseStream.Length > _24K) && (br.BaseStream.Length <= _25K))
                         {
                             RecordLayout_25K full = new RecordLayout_25K();
                             full.CopyBytes(ref buffer);
@@ -1189,7 +1189,7 @@ namespace Rallato.Shared.Nondb.PaintType
                             full.Write(os, indexValue.offset);
 
                         }
-                        else if ((br.BaseStream.Length > 25000) && (br.BaseStream.Length <= 26000))
+                        else if ((br.BaseStream.Length > _25K) && (br.BaseStream.Length <= _26K))
                         {
                             RecordLayout_26K full = new RecordLayout_26K();
                             full.CopyBytes(ref buffer);
@@ -1200,7 +1200,7 @@ namespace Rallato.Shared.Nondb.PaintType
                             full.Write(os, indexValue.offset);
 
                         }
-                        else if ((br.BaseStream.Length > 26000) && (br.BaseStream.Length <= 27000))
+                        else if ((br.BaseStream.Length > _26K) && (br.BaseStream.Length <= _27K))
                         {
                             RecordLayout_27K full = new RecordLayout_27K();
                             full.CopyBytes(ref buffer);
@@ -1211,7 +1211,7 @@ namespace Rallato.Shared.Nondb.PaintType
                             full.Write(os, indexValue.offset);
 
                         }
-                        else if ((br.BaseStream.Length > 27000) && (br.BaseStream.Length <= 35000))
+                        else if ((br.BaseStream.Length > _27K) && (br.BaseStream.Length <= _35K))
                         {
                             RecordLayout_35K full = new RecordLayout_35K();
                             full.CopyBytes(ref buffer);
@@ -1222,7 +1222,7 @@ namespace Rallato.Shared.Nondb.PaintType
                             full.Write(os, indexValue.offset);
 
                         }
-                        else if ((br.BaseStream.Length > 35000) && (br.BaseStream.Length <= 37000))
+                        else if ((br.BaseStream.Length > _35K) && (br.BaseStream.Length <= _37K))
                         {
                             RecordLayout_37K full = new RecordLayout_37K();
                             full.CopyBytes(ref buffer);
@@ -1279,7 +1279,7 @@ namespace Rallato.Shared.Nondb.PaintType
         /// </summary>
         public Bitmap ReadData(short tooth, int painttype, EPaint2DSurfMaskFlags sr1, EPaint2DSurfMaskFlags sr2, EPaint2DSurfMaskFlags sr3, ref string file)
         {
-            #region Initlaize Read Parameters
+            #region Initialize Read Parameters
             string pFile = "PaintTypesBitmap.dat";
             RecordLayout.IndexValue indexValue = new RecordLayout.IndexValue();
             #endregion
@@ -1353,8 +1353,7 @@ namespace Rallato.Shared.Nondb.PaintType
         //1k
         private const int _1K = 1000;
         /// <summary>
-        /// These values equal the bucket limits written as literals in WriteAllData; changing one
-        /// here does not move those limits.
+        /// The largest image, in bytes, that each record size of WriteAllData holds.
         /// </summary>
         private const int _3K = 3000;
         private const int _4K = 4000;
