@@ -283,14 +283,14 @@ namespace Rallato.Shared.Nondb
                 {                                        
                     // The tag is taken as the first three characters after leading whitespace,
                     // matching ParseStringForErrorLevel.
-                    string sTrimmedNullsValue = value.TrimStart();
+                    string sTrimmedValue = value.TrimStart();
 
-                    if (sTrimmedNullsValue.Length > 2)
+                    if (sTrimmedValue.Length > 2)
                     {
                         // Only a '[' letter ']' tag is stripped; other text starting with '[' stays.
-                        if (sTrimmedNullsValue[0] == '[' && char.IsLetter(sTrimmedNullsValue[1]) && sTrimmedNullsValue[2] == ']')
+                        if (sTrimmedValue[0] == '[' && char.IsLetter(sTrimmedValue[1]) && sTrimmedValue[2] == ']')
                         {
-                            sNormalizedValue = sTrimmedNullsValue.Substring(3);
+                            sNormalizedValue = sTrimmedValue.Substring(3);
                         }
                     }
                 }

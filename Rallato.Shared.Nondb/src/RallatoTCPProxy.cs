@@ -13,13 +13,13 @@ namespace Rallato.Shared.Nondb
         {
             try
             {
-                NetTcpBinding dblBinding = new NetTcpBinding();
-                dblBinding.MaxReceivedMessageSize = 500000;
-                dblBinding.MaxBufferSize = 500000;
-                dblBinding.MaxBufferPoolSize = 500000;
-                dblBinding.Security.Transport.ClientCredentialType = TcpClientCredentialType.Windows;
-                dblBinding.Security.Mode = SecurityMode.None;
-                m_ChannelFactory = new ChannelFactory<T>(dblBinding, new EndpointAddress("net.tcp://" + server + ":" + port + "/" + address));
+                NetTcpBinding tcpBinding = new NetTcpBinding();
+                tcpBinding.MaxReceivedMessageSize = 500000;
+                tcpBinding.MaxBufferSize = 500000;
+                tcpBinding.MaxBufferPoolSize = 500000;
+                tcpBinding.Security.Transport.ClientCredentialType = TcpClientCredentialType.Windows;
+                tcpBinding.Security.Mode = SecurityMode.None;
+                m_ChannelFactory = new ChannelFactory<T>(tcpBinding, new EndpointAddress("net.tcp://" + server + ":" + port + "/" + address));
                 m_SuccessfulCreation = true;
             }
             catch

@@ -619,7 +619,7 @@ namespace Rallato.Shared.Nondb
                 try
                 {
                     // A registry flag that forces the fallback path below.
-                    if ((int)GetAppSettingsInt("GENERAL", "SIMULATE_DNS_FAILURE", 0) == 1)
+                    if (GetAppSettingsInt("GENERAL", "SIMULATE_DNS_FAILURE", 0) == 1)
                         throw new Exception("Simulated DNS Failure is turned on.  Acting as if DNS is failing.");
 
                     // Uses the first IPv4 address. If the host has none, FirstOrDefault gives null

@@ -147,7 +147,7 @@ namespace Rallato.Shared.Nondb
                 {
                     if (String.Compare("Reserved", childNode.PreviousSibling.Name, true) == 0)
                     {
-                        ReservedList.Add(childNode.Value.ToString().Replace("\r\n", "").Trim());
+                        ReservedList.Add(childNode.Value.Replace("\r\n", "").Trim());
                         found = true;
                     }
                 }
@@ -156,7 +156,7 @@ namespace Rallato.Shared.Nondb
                     if (String.Compare("Reserved", childNode.Name, true) == 0
                         && "" != childNode.InnerText)
                     {
-                        ReservedList.Add(childNode.InnerText.ToString().Replace("\r\n", "").Trim());
+                        ReservedList.Add(childNode.InnerText.Replace("\r\n", "").Trim());
                         found = true;
                     }
                 }

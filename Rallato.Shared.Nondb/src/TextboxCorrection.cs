@@ -36,7 +36,7 @@ namespace Rallato.Shared.Nondb
             if (text.Length > textLimit)
             {
                 wasChanged = true;
-                return text.ToString().Substring(0, textLimit);
+                return text.Substring(0, textLimit);
             }
             return text;
         }

@@ -25,12 +25,12 @@ namespace Rallato.Shared.Nondb
         {
             try
             {
-                IVoiceProvider b = (IVoiceProvider01)InstanceCreator.CreateObjectInstance(typeof(IVoiceProvider01).ToString(), assemblyFileName, new Object[] { });
-                if (b != null) return b;
+                IVoiceProvider provider = (IVoiceProvider01)InstanceCreator.CreateObjectInstance(typeof(IVoiceProvider01).ToString(), assemblyFileName, new Object[] { });
+                if (provider != null) return provider;
                 Console.WriteLine("Error creating instance of IVoiceProvider01.");
 
-                b = (IVoiceProvider)InstanceCreator.CreateObjectInstance(typeof(IVoiceProvider).ToString(), assemblyFileName, new Object[] { });
-                if (b != null) return b;
+                provider = (IVoiceProvider)InstanceCreator.CreateObjectInstance(typeof(IVoiceProvider).ToString(), assemblyFileName, new Object[] { });
+                if (provider != null) return provider;
                 Console.WriteLine("Error creating instance of IVoiceProvider.");
             }
             catch (Exception ex)

@@ -130,10 +130,10 @@ namespace CalneVik.SystemInfo
             scope.Connect();
             ObjectQuery query = new ObjectQuery("SELECT * FROM Win32_PhysicalMemory");
             Search = new ManagementObjectSearcher(scope, query);
-            ManagementObjectCollection searcher1 = Search.Get();
+            ManagementObjectCollection installedModules = Search.Get();
             // The slot count is the number of installed modules reported by Win32_PhysicalMemory,
             // not the board's total slots.
-            mem.slots = searcher1.Count;
+            mem.slots = installedModules.Count;
             
             mem.modules = new List<long>();
             foreach (ManagementObject wmi in Search.Get())
@@ -146,9 +146,9 @@ namespace CalneVik.SystemInfo
 
             string searchStr = "SELECT MaxCapacity FROM Win32_PhysicalMemoryArray";
             Search = new ManagementObjectSearcher(searchStr);
-            foreach (ManagementObject WniPART in Search.Get())
+            foreach (ManagementObject memoryArray in Search.Get())
             {
-               UInt32 maxCapacity = Convert.ToUInt32(WniPART.Properties["MaxCapacity"].Value) / 1024;
+               UInt32 maxCapacity = Convert.ToUInt32(memoryArray.Properties["MaxCapacity"].Value) / 1024;
            }
         }
 
