@@ -6,7 +6,7 @@ using Rallato.Shared.Nondb.RegModels;
 namespace Example
 {
     /// <summary>
-    /// Calls a few of the library's jobs and prints what they returned.
+    /// Calls a few of the library's helpers and prints what they returned.
     /// </summary>
     static class Program
     {

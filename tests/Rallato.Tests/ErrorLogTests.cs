@@ -43,7 +43,7 @@ namespace Rallato.Tests
                 Settings(EErrorLogEnableStates.CreateLogIfAnyOperationFailsThenAutoFlush, EGenericErrorLevel.Warning, false);
                 StringWriter before = new StringWriter();
                 Console.SetOut(before);
-                using (new GenericErrorLog("JobLog"))
+                using (new GenericErrorLog("FilterLog"))
                 {
                     Console.WriteLine("[E] disk full");
                     Console.WriteLine("[w] low space");
@@ -54,12 +54,12 @@ namespace Rallato.Tests
                     Console.Write("[C] partial");
                 }
                 Console.WriteLine("after");
-                string[] lines = File.ReadAllLines(LogFile("JobLog"));
+                string[] lines = File.ReadAllLines(LogFile("FilterLog"));
                 Assert.Equal(" ----------------------------------------", lines[0]);
-                Assert.Equal(" -- Log File for Dentrix JobLog", lines[1]);
+                Assert.Equal(" -- Log File for Dentrix FilterLog", lines[1]);
                 Assert.Equal(new[] { " disk full", " low space", "plain detail", "[batch 7] nightly recall run" }, new[] { lines[5], lines[6], lines[7], lines[8] });
                 Assert.Equal(" partial ----------------------------------------", lines[9]);
-                Assert.Equal(" -- End of Log File for Dentrix JobLog", lines[10]);
+                Assert.Equal(" -- End of Log File for Dentrix FilterLog", lines[10]);
                 Assert.Equal(13, lines.Length);
                 Assert.Equal("after" + Environment.NewLine, before.ToString());
             });

@@ -10,24 +10,24 @@ namespace Rallato.Tests
         [Fact]
         public void CurrentUserOverridesLocalMachine()
         {
-            RegFuncs.WriteAppSettings("L1Hive", "Name", "machine", true);
-            RegFuncs.WriteAppSettings("L1Hive", "Count", 7, true);
-            Assert.Equal("machine", RegFuncs.GetAppSettingsString("L1Hive", "Name", "def"));
-            Assert.Equal(7u, RegFuncs.GetAppSettingsInt("L1Hive", "Count", 0));
+            RegFuncs.WriteAppSettings("HiveOrder", "Name", "machine", true);
+            RegFuncs.WriteAppSettings("HiveOrder", "Count", 7, true);
+            Assert.Equal("machine", RegFuncs.GetAppSettingsString("HiveOrder", "Name", "def"));
+            Assert.Equal(7u, RegFuncs.GetAppSettingsInt("HiveOrder", "Count", 0));
 
-            RegFuncs.WriteAppSettings("L1Hive", "Name", "user");
-            RegFuncs.WriteAppSettings("L1Hive", "Count", "9", RegistryValueKind.String);
-            Assert.Equal("user", RegFuncs.GetAppSettingsString("L1Hive", "Name", "def"));
-            Assert.Equal(9u, RegFuncs.GetAppSettingsInt("L1Hive", "Count", 0));
-            Assert.Equal("machine", RegFuncs.GetHklmAppSettingsString("L1Hive", "Name", "def"));
-            Assert.Equal(7u, RegFuncs.GetHklmAppSettingsInt("L1Hive", "Count", 0));
-            Assert.Equal("user", RegFuncs.ReadAppSettings("L1Hive", "Name", "def"));
-            Assert.Equal("machine", RegFuncs.ReadAppSettings("L1Hive", "Name", "def", true));
-            Assert.Equal("user", RegFuncs.ReadAppSettings("L1Hive", "Name", "def", false));
+            RegFuncs.WriteAppSettings("HiveOrder", "Name", "user");
+            RegFuncs.WriteAppSettings("HiveOrder", "Count", "9", RegistryValueKind.String);
+            Assert.Equal("user", RegFuncs.GetAppSettingsString("HiveOrder", "Name", "def"));
+            Assert.Equal(9u, RegFuncs.GetAppSettingsInt("HiveOrder", "Count", 0));
+            Assert.Equal("machine", RegFuncs.GetHklmAppSettingsString("HiveOrder", "Name", "def"));
+            Assert.Equal(7u, RegFuncs.GetHklmAppSettingsInt("HiveOrder", "Count", 0));
+            Assert.Equal("user", RegFuncs.ReadAppSettings("HiveOrder", "Name", "def"));
+            Assert.Equal("machine", RegFuncs.ReadAppSettings("HiveOrder", "Name", "def", true));
+            Assert.Equal("user", RegFuncs.ReadAppSettings("HiveOrder", "Name", "def", false));
 
-            Assert.Equal("def", RegFuncs.GetAppSettingsString("L1Hive", "Missing", "def"));
-            Assert.Equal(3u, RegFuncs.GetHklmAppSettingsInt("L1Hive", "Missing", 3));
-            Assert.Equal("def", RegFuncs.ReadAppSettings("L1Hive", "Missing", "def", false));
+            Assert.Equal("def", RegFuncs.GetAppSettingsString("HiveOrder", "Missing", "def"));
+            Assert.Equal(3u, RegFuncs.GetHklmAppSettingsInt("HiveOrder", "Missing", 3));
+            Assert.Equal("def", RegFuncs.ReadAppSettings("HiveOrder", "Missing", "def", false));
             Assert.False(RegFuncs.RunningAsSYSTEM());
         }
 
@@ -48,40 +48,40 @@ namespace Rallato.Tests
         [Fact]
         public void BoolReadsDwordAndTextInAnyCase()
         {
-            RegFuncs.WriteAppSettings("L1Bool", "One", 1);
-            RegFuncs.WriteAppSettings("L1Bool", "Zero", 0, true);
-            RegFuncs.WriteAppSettings("L1Bool", "Text", "True");
-            RegFuncs.WriteAppSettings("L1Bool", "Upper", "FALSE", true);
-            RegFuncs.WriteAppSettings("L1Bool", "Bad", "yes");
-            RegFuncs.WriteAppSettings("L1Bool", "TextOne", "1");
-            RegFuncs.WriteAppSettings("L1Bool", "TextZero", "0", true);
-            Assert.True(RegFuncs.GetAppSettingsBool("L1Bool", "One", false));
-            Assert.False(RegFuncs.GetAppSettingsBool("L1Bool", "Zero", true));
-            Assert.True(RegFuncs.GetAppSettingsBool("L1Bool", "Text", false));
-            Assert.False(RegFuncs.GetAppSettingsBool("L1Bool", "Upper", true));
-            Assert.True(RegFuncs.GetAppSettingsBool("L1Bool", "Bad", true));
-            Assert.True(RegFuncs.GetAppSettingsBool("L1Bool", "TextOne", false));
-            Assert.False(RegFuncs.GetAppSettingsBool("L1Bool", "TextZero", true));
-            Assert.True(RegFuncs.GetAppSettingsBool("L1Bool", "Missing", true));
+            RegFuncs.WriteAppSettings("Switches", "One", 1);
+            RegFuncs.WriteAppSettings("Switches", "Zero", 0, true);
+            RegFuncs.WriteAppSettings("Switches", "Text", "True");
+            RegFuncs.WriteAppSettings("Switches", "Upper", "FALSE", true);
+            RegFuncs.WriteAppSettings("Switches", "Bad", "yes");
+            RegFuncs.WriteAppSettings("Switches", "TextOne", "1");
+            RegFuncs.WriteAppSettings("Switches", "TextZero", "0", true);
+            Assert.True(RegFuncs.GetAppSettingsBool("Switches", "One", false));
+            Assert.False(RegFuncs.GetAppSettingsBool("Switches", "Zero", true));
+            Assert.True(RegFuncs.GetAppSettingsBool("Switches", "Text", false));
+            Assert.False(RegFuncs.GetAppSettingsBool("Switches", "Upper", true));
+            Assert.True(RegFuncs.GetAppSettingsBool("Switches", "Bad", true));
+            Assert.True(RegFuncs.GetAppSettingsBool("Switches", "TextOne", false));
+            Assert.False(RegFuncs.GetAppSettingsBool("Switches", "TextZero", true));
+            Assert.True(RegFuncs.GetAppSettingsBool("Switches", "Missing", true));
         }
 
         [Fact]
         public void SubKeysAreListedAndDeleted()
         {
-            Assert.Empty(RegFuncs.GetSubKeyNames("L1Sub"));
-            RegFuncs.WriteAppSettings(@"L1Sub\Machine", "V", "1", true);
-            Assert.Equal(new[] { "machine" }, Lower(RegFuncs.GetSubKeyNames("L1Sub")));
+            Assert.Empty(RegFuncs.GetSubKeyNames("Groups"));
+            RegFuncs.WriteAppSettings(@"Groups\Machine", "V", "1", true);
+            Assert.Equal(new[] { "machine" }, Lower(RegFuncs.GetSubKeyNames("Groups")));
 
-            RegFuncs.WriteAppSettings(@"L1Sub\A\Child", "V", "1");
-            RegFuncs.WriteAppSettings(@"L1Sub\B", "V", "2");
-            RegFuncs.WriteAppSettings("L1Sub", "Value", "x");
-            Assert.Equal(new[] { "a", "b" }, Lower(RegFuncs.GetSubKeyNames("L1Sub")));
+            RegFuncs.WriteAppSettings(@"Groups\A\Child", "V", "1");
+            RegFuncs.WriteAppSettings(@"Groups\B", "V", "2");
+            RegFuncs.WriteAppSettings("Groups", "Value", "x");
+            Assert.Equal(new[] { "a", "b" }, Lower(RegFuncs.GetSubKeyNames("Groups")));
 
-            RegFuncs.DeleteSubKeyTree("L1Sub", "A");
-            Assert.Equal(new[] { "b" }, Lower(RegFuncs.GetSubKeyNames("L1Sub")));
-            RegFuncs.DeleteRegistryObject("L1Sub", "Value");
-            Assert.Equal("gone", RegFuncs.GetAppSettingsString("L1Sub", "Value", "gone"));
-            RegFuncs.DeleteRegistryObject("L1Sub", "Value");
+            RegFuncs.DeleteSubKeyTree("Groups", "A");
+            Assert.Equal(new[] { "b" }, Lower(RegFuncs.GetSubKeyNames("Groups")));
+            RegFuncs.DeleteRegistryObject("Groups", "Value");
+            Assert.Equal("gone", RegFuncs.GetAppSettingsString("Groups", "Value", "gone"));
+            RegFuncs.DeleteRegistryObject("Groups", "Value");
         }
 
         // Key names are case-insensitive (Mono keeps them in lower case).
@@ -95,9 +95,9 @@ namespace Rallato.Tests
         [Fact]
         public void PatientEducationAndExePathSettings()
         {
-            Assert.Equal("def", RegFuncs.GetPatEdSettingsString("L1PatEd", "PATH", "def"));
-            Registry.CurrentUser.CreateSubKey(@"Software\Pelnero Dental Systems, Inc.\DENTRIX Patient Education\L1PatEd").SetValue("PATH", "/pated/");
-            Assert.Equal("/pated/", RegFuncs.GetPatEdSettingsString("L1PatEd", "PATH", "def"));
+            Assert.Equal("def", RegFuncs.GetPatEdSettingsString("Library", "PATH", "def"));
+            Registry.CurrentUser.CreateSubKey(@"Software\Pelnero Dental Systems, Inc.\DENTRIX Patient Education\Library").SetValue("PATH", "/pated/");
+            Assert.Equal("/pated/", RegFuncs.GetPatEdSettingsString("Library", "PATH", "def"));
 
             RegFuncs.WriteAppSettings("General", "ExePath", @"C:\Rallato", true);
             Assert.Equal(@"C:\Rallato\", new RegFuncsInstance().GetPelneroExePath());

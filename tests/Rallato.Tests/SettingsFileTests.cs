@@ -16,7 +16,7 @@ namespace Rallato.Tests
         [Fact]
         public void IniValuesAreWrittenAndReadBack()
         {
-            string ini = Path.Combine(StubRoot, "L2.ini");
+            string ini = Path.Combine(StubRoot, "Versions.ini");
             Assert.Equal(1, RegFuncs.WriteIniString("Versions", "Client", "7.4", ini));
             RegFuncs.WriteIniString("Other", "Client", "other", ini);
             RegFuncs.WriteIniString("Versions", "Server", "7.3", ini);
@@ -34,15 +34,15 @@ namespace Rallato.Tests
         [Fact]
         public void InfValuesAndGroupProfiles()
         {
-            RegFuncs.WriteInfString("L3", "Name", "Provider DDS 1234567890");
-            Assert.Equal(1, RegFuncs.WriteInfValue("L3", "Count", 42));
-            Assert.Equal(0, RegFuncs.WriteInfValue("L3", "Null", null));
-            Assert.Equal("Provider DDS 1234567890", RegFuncs.GetInfString("l3", "NAME", "def"));
-            Assert.Equal("Provider DDS 1234567890", RegFuncs.GetInfString("L3", "Name", "def", 5));
-            Assert.Equal("Provider DDS 1234567890", RegFuncs.GetInfStringSize("L3", "Name", "def", 1024));
-            Assert.Equal("def", RegFuncs.GetInfString("L3", "Missing", "def"));
-            Assert.Equal(42, RegFuncs.ReadInfInt("L3", "Count", 0));
-            Assert.Equal(-7, RegFuncs.ReadInfInt("L3", "Missing", -7));
+            RegFuncs.WriteInfString("Practice", "Name", "Provider DDS 1234567890");
+            Assert.Equal(1, RegFuncs.WriteInfValue("Practice", "Count", 42));
+            Assert.Equal(0, RegFuncs.WriteInfValue("Practice", "Null", null));
+            Assert.Equal("Provider DDS 1234567890", RegFuncs.GetInfString("practice", "NAME", "def"));
+            Assert.Equal("Provider DDS 1234567890", RegFuncs.GetInfString("Practice", "Name", "def", 5));
+            Assert.Equal("Provider DDS 1234567890", RegFuncs.GetInfStringSize("Practice", "Name", "def", 1024));
+            Assert.Equal("def", RegFuncs.GetInfString("Practice", "Missing", "def"));
+            Assert.Equal(42, RegFuncs.ReadInfInt("Practice", "Count", 0));
+            Assert.Equal(-7, RegFuncs.ReadInfInt("Practice", "Missing", -7));
 
             string group = Path.Combine(StubRoot, "Front Desk.ini");
             RegFuncs.WriteIniString("Ledger", "Columns", "12", group);
