@@ -28,7 +28,7 @@ namespace Rallato.Shared.Nondb.RegModels
 
         public uint AutoLaunchSelectPatient = RegFuncs.GetAppSettingsInt("GENERAL", "AutoLaunchSelectPatient", 1);
 
-        public uint MaxCount = RegFuncs.GetAppSettingsInt("PRESENTER", "MaxCount", 4);
+        public uint MaxCount = RegFuncs.GetAppSettingsInt("PRESENTER", "MaxCount", RallatoInstanceEnforcementFunctions.DEFAULT_MAX_PRESENTER_COUNT);
 
         /// <summary>
         /// These values come from the INI file as int, while the fields above come from application
