@@ -29,23 +29,23 @@ namespace Rallato.Shared.Nondb
 			{
 				Type[] t = Assembly.Load(AssemblyName.GetAssemblyName(assemblyFileName)).GetTypes();  //load the assembly to check
 
-				Type myobj =null;
+				Type matchingType =null;
 				foreach(Type tp in t)              //find the matching class type
 				{
 					Type[] it = tp.FindInterfaces(new TypeFilter(MyInterfaceFilter), objectType);   
 					if(it.Length > 0)
 					{
-						myobj = tp;
+						matchingType = tp;
 						break;
 					}
 				}
 
-			  if(myobj  == null)  //didn't find type
+			  if(matchingType  == null)  //didn't find type
 				  return null;
 
               // The constructor parameters must match a public constructor of the found type, or
               // the catch below returns null.
-              return Activator.CreateInstance(myobj, constructorParams);
+              return Activator.CreateInstance(matchingType, constructorParams);
 			}
 			catch(Exception e)
 			{

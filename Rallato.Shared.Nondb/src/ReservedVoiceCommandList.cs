@@ -8,7 +8,7 @@ namespace Rallato.Shared.Nondb
     public sealed class ReservedVoiceCommandList
     {
         const string PELNERO_DENTAL_SYSTEMS = @"Pelnero Dental Systems";
-        static string gotList = null;
+        static string loadedContext = null;
         static List<string> ReservedList;
 
         private ReservedVoiceCommandList()
@@ -49,11 +49,11 @@ namespace Rallato.Shared.Nondb
         static public bool IsReserved(string context, string newCommand)
         {
             string newCmd = newCommand.Trim();
-            if (gotList != context)
+            if (loadedContext != context)
             {
-                gotList = null;
+                loadedContext = null;
                 if (true == GetReservedListFromXML(context, out ReservedList))
-                    gotList = context;
+                    loadedContext = context;
             }
 
             if (ReservedList == null)

@@ -124,9 +124,9 @@ namespace CalneVik.SystemInfo
             mem = new Memory();
 
             ManagementObjectSearcher Search = new ManagementObjectSearcher(@"root\CIMV2", "SELECT TotalPhysicalMemory FROM Win32_ComputerSystem");
-            ConnectionOptions testConnection = new ConnectionOptions();
-            testConnection.Impersonation = ImpersonationLevel.Impersonate;
-            ManagementScope scope = new ManagementScope(@"\\.\root\CIMV2", testConnection);
+            ConnectionOptions connectionOptions = new ConnectionOptions();
+            connectionOptions.Impersonation = ImpersonationLevel.Impersonate;
+            ManagementScope scope = new ManagementScope(@"\\.\root\CIMV2", connectionOptions);
             scope.Connect();
             ObjectQuery query = new ObjectQuery("SELECT * FROM Win32_PhysicalMemory");
             Search = new ManagementObjectSearcher(scope, query);

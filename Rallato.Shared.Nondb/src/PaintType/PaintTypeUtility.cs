@@ -91,11 +91,11 @@ namespace Rallato.Shared.Nondb.PaintType
 
                 // The first-character test is made before the loop, so "_X" always sorts before
                 // "1X" or "AX" whatever follows.
-                bool spec1 = Char.IsLetterOrDigit(s1, 0);
-                bool spec2 = Char.IsLetterOrDigit(s2, 0);
-                if (spec1 && !spec2)
+                bool letterOrDigit1 = Char.IsLetterOrDigit(s1, 0);
+                bool letterOrDigit2 = Char.IsLetterOrDigit(s2, 0);
+                if (letterOrDigit1 && !letterOrDigit2)
                     return 1;
-                if (!spec1 & spec2)
+                if (!letterOrDigit1 & letterOrDigit2)
                     return -1;
 
                 int i1 = 0, i2 = 0;
