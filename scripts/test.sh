@@ -11,7 +11,6 @@ WORK=$(mktemp -d)
 trap 'kill $XVFB 2>/dev/null || true; rm -rf "$WORK"' EXIT
 mkdir -p "$WORK"/{home,registry,root,cwd}
 cp -r tests/Rallato.Tests/bin/Release/net48 "$WORK/bin"
-cp -r CalneVik/bin/Release/net48 "$WORK/calnevik" 2>/dev/null || true
 cp "$RUNNER"/* "$WORK/bin/"
 chmod -R a+rwX "$WORK"
 
